@@ -1,0 +1,12 @@
+using CaltaLix.Models.Inspection;
+
+namespace DordeVik.Interfaces
+{
+    /// <summary>
+    /// Platform hook that closes the running application.
+    /// </summary>
+    public interface ICloseApplication
+    {
+        void Close();
+    }
+}

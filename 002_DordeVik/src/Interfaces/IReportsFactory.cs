@@ -1,0 +1,36 @@
+#region
+
+using CaltaLix.Models.Field;
+using CaltaLix.Models.Report;
+
+#endregion
+
+namespace DordeVik.Interfaces;
+
+/// <summary>
+/// Report storage and change tracking; reports are keyed by their unique id string.
+/// </summary>
+public interface IReportsFactory
+{
+    Task<List<ReportModel>> GetReports();
+    Task UpdateReportViews();
+    Task<ReportModel> GetReportById(string uid);
+    Task DropAll();
+
+    Task SaveReportFieldAsync(ReportModel report,FieldModel field);
+    
+    Task SaveReportAsync(ReportModel report);
+
+    string GetReportFolder(ReportModel report);
+
+    Task DeleteReport(string uniqueId);
+    
+    Task<string?> GetReportHashAsync(string uniqueId);
+    
+    /// <summary>
+    /// Compares the stored hash with the current report content.
+    /// </summary>
+    Task<bool> HasReportChangedAsync(ReportModel report);
+    
+    Task<Dictionary<string, string>> GetAllReportHashesAsync();
+}

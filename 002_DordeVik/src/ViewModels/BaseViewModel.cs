@@ -1,0 +1,10 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace DordeVik.ViewModels;
+
+public partial class BaseViewModel : ObservableObject
+{
+    [ObservableProperty] bool isBusy;
+    [ObservableProperty] string title = string.Empty;
+
+}

@@ -1,0 +1,9 @@
+namespace DordeVik.ViewModels;
+
+public partial class ServiceViewModel : BaseViewModel
+{
+    public ServiceViewModel()
+    {
+        Title = "Сервис";
+    }
+}
