@@ -668,7 +668,30 @@ public static class Names
         return CategoryTypeNamesRu;
     }
 
-    public static Dictionary<FieldInputType, List<(string, bool)>> MultiValues()
+    public static string GetName(this FieldId fieldId, NameTarget target = NameTarget.UiMobile)
+    {
+        return GetName(FieldIdNamesRu[fieldId], target);
+    }
+
+    public static string GetName(this DefectUnit defectUnit, NameTarget target = NameTarget.UiMobile)
+    {
+        return GetName(DefectUnitNamesRu[defectUnit], target);
+    }
+
+    /// <summary>
+    /// A category has one name for the app and the report alike, so the target is not read.
+    /// </summary>
+    public static string GetName(this CategoryType categoryType, NameTarget target = NameTarget.UiMobile)
+    {
+        return CategoryTypeNamesRu[categoryType];
+    }
+
+    static string GetName(FieldName name, NameTarget target)
+    {
+        return target == NameTarget.Report ? name.ReportName : name.UiName;
+    }
+
+    public static Dictionary<FieldInputType, List<(string name, bool image)>> MultiValues()
     {
         return MultiValuesRu;
     }

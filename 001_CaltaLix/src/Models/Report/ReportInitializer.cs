@@ -198,10 +198,10 @@ namespace CaltaLix.Models.Report
         }
 
         public static void AddMissedFields(ReportModel report){
-            // Builds a complete report with new ReportModel(true) to serve as the reference field
+            // Builds a complete report with new ReportModel(true, ...) to serve as the reference field
             // list, so a report saved with fewer fields can be brought up to the current set
             // without losing what it already holds.
-            var reportFull = new ReportModel(true);
+            var reportFull = new ReportModel(true, report.CreatorId);
             foreach (var field in reportFull.Fields)
             {
                 // Only field ids not present at all are added; a field that already exists keeps

@@ -872,7 +872,7 @@ namespace CaltaLix.Pdf.PdfSaver
             var fields = report.GetFieldsByCategoryOrdered(CategoryType.Underhood);
             foreach (var field in fields)
             {
-                if (field.FieldId is FieldId.MotorNumberPhoto or FieldId.VinNumberPhoto or FieldId.UnderhoodComment or FieldId.PhotoUnderhood)
+                if (field.FieldId is FieldId.UnderhoodComment or FieldId.PhotoUnderhood)
                     continue; // Это фото, не печатаем
                 DrawStringField(pdf, StartX, yStart, 85, field, Font12);
                 yStart += 6;
