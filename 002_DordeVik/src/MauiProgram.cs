@@ -1,4 +1,6 @@
 using System;
+using CaltaLix.Interfaces;
+using CommunityToolkit.Maui;
 using DordeVik.Data;
 using DordeVik.Interfaces;
 using DordeVik.Services;
@@ -19,12 +21,16 @@ public static class MauiProgram
 		// built.
 		var builder = MauiApp.CreateBuilder();
 		builder.UseMauiApp<App>()
+			.UseMauiCommunityToolkit()
+			.UseMauiCommunityToolkitCamera()
 			.ConfigureFonts(fonts =>
 			{
 				fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
 				fonts.AddFont("OpenSans-Semibold.ttf", "OpenSansSemibold");
 				fonts.AddFont("Verdana.ttf", "Verdana");
 			});
+		builder.Services.AddHttpClient();
+		builder.Services.AddSingleton<IFileWorker, FileWorker>();
 		builder.Services.AddSingleton<LoggingService>();
 		builder.Services.AddSingleton<AuthService>();
 		builder.Services.AddSingleton<CarsService>();
@@ -32,6 +38,11 @@ public static class MauiProgram
 		builder.Services.AddSingleton<LoginStorage>();
 		builder.Services.AddSingleton<ICloseApplication, CloseApplication>();
 		builder.Services.AddSingleton<IUpdateService, UpdateService>();
+		builder.Services.AddSingleton<DatabaseMigrationService>();
+		builder.Services.AddSingleton<IReportsFactory, ReportsFactory>();
+		builder.Services.AddSingleton<IServerExchange, SignalRSyncService>();
+		builder.Services.AddSingleton<PhotoPickerService>();
+		builder.Services.AddSingleton<ICameraSound, CameraSound>();
 		// The context is registered as scoped; resolving it from the root provider gives one
 		// long-lived instance.
 		builder.Services.AddDbContext<ApplicationContext>();

@@ -29,7 +29,7 @@ public class MyDatePicker : DatePicker
         // raises OnPropertyChanged, which writes the value back into NullableDate.
         if (NullableDate != null)
         {
-            Format = Date.ToString("d");
+            Format = Date?.ToString("d");
             Date = NullableDate.Value;
             return;
         }

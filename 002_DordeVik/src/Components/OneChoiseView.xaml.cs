@@ -1,3 +1,5 @@
+using CaltaLix.Models.Field;
+
 namespace DordeVik.Components;
 
 public partial class OneChoiseView
@@ -39,7 +41,7 @@ public partial class OneChoiseView
 
         // The caption and icon come from the first entry of the multi-value list for this field's
         // input type.
-        Label1.Text = CaltaLix.Data.Lang.Names.MultiValues()[field.InputType()][0].Name;
+        Label1.Text = CaltaLix.Data.Lang.Names.MultiValues()[field.InputType()][0].name;
         Label.Text = CaltaLix.Data.Lang.Names.GetName(field.FieldId);
     }
 
@@ -48,7 +50,7 @@ public partial class OneChoiseView
         set
         {
             // The icon is set before the event fires, so handlers already see the new image.
-            Image1.Source = Multiselect.MultiselectHelper.GetImageName(CaltaLix.Data.Lang.Names.MultiValues()[_field.InputType()][0].Image, value);
+            Image1.Source = Multiselect.MultiselectHelper.GetImageName(CaltaLix.Data.Lang.Names.MultiValues()[_field.InputType()][0].image, value);
             _data = value;
             DataChanged.Invoke(this, value);
         }

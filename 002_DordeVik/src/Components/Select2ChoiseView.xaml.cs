@@ -34,7 +34,7 @@ public partial class Select2ChoiseView : ContentView
         // An empty or whitespace value is replaced by serialized Nothing, so the field is written
         // back even if never tapped.
         if (string.IsNullOrWhiteSpace(field.Value))
-            field.Value = JsonConvert.SerializeObject(SelectYesNo.Nothing);
+            field.Value = JsonConvert.SerializeObject(SelectYesNo.None);
         
         // Unparseable stored text falls back to Nothing without rewriting field.Value.
         try
@@ -43,7 +43,7 @@ public partial class Select2ChoiseView : ContentView
         }
         catch (Exception)
         {
-            Data = SelectYesNo.Nothing;
+            Data = SelectYesNo.None;
         }
 
         // Takes the first two captions for this input type; fewer than two entries throws.
@@ -75,7 +75,7 @@ public partial class Select2ChoiseView : ContentView
     private async void ClickGestureRecognizer1_OnClicked(object sender, EventArgs e)
     {
         // Toggles: tapping Yes when already Yes clears to Nothing.
-        Data = Data == SelectYesNo.Yes ? SelectYesNo.Nothing : SelectYesNo.Yes;
+        Data = Data == SelectYesNo.Yes ? SelectYesNo.None : SelectYesNo.Yes;
         
         _field.Value = JsonConvert.SerializeObject(_data);
         
@@ -84,7 +84,7 @@ public partial class Select2ChoiseView : ContentView
 
     private async void ClickGestureRecognizer2_OnClicked(object sender, EventArgs e)
     {
-        Data = Data == SelectYesNo.No ? SelectYesNo.Nothing : SelectYesNo.No;
+        Data = Data == SelectYesNo.No ? SelectYesNo.None : SelectYesNo.No;
         
         _field.Value = JsonConvert.SerializeObject(_data);
         

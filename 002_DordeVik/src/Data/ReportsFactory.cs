@@ -102,7 +102,7 @@ public class ReportsFactory : IReportsFactory
                         State = report.State,
                         UniqueId = report.UniqueId,
                         Date = report.CreatedDateTime.Date.ToString("d"),
-                        Model = report[FieldId.CarBrand] + " " + report[FieldId.CarModel]
+                        Model = report[FieldId.Brand] + " " + report[FieldId.Model]
                     };
 
                     ReportsViews.Add(reportView);
@@ -249,7 +249,7 @@ public class ReportsFactory : IReportsFactory
             var thisReport = await db.Reports.FirstOrDefaultAsync(z => z.UniqueId == uniqueId);
             if (thisReport != null)
             {
-                thisReport.State = ReportState.Remove;
+                thisReport.State = ReportState.Removed;
                 await db.SaveChangesAsync();
             }
         }

@@ -1,4 +1,3 @@
-using CaltaLix.Models.Inspection;
 
 namespace DordeVik.Interfaces
 {

@@ -1,7 +1,9 @@
 #region
 
+using System.Collections.ObjectModel;
 using CaltaLix.Models.Field;
 using CaltaLix.Models.Report;
+using DordeVik.ViewModels;
 
 #endregion
 
@@ -12,6 +14,10 @@ namespace DordeVik.Interfaces;
 /// </summary>
 public interface IReportsFactory
 {
+    /// <summary>
+    /// Bound collection of report views; UpdateReportViews refreshes it.
+    /// </summary>
+    ObservableCollection<ReportsView> ReportsViews { get; }
     Task<List<ReportModel>> GetReports();
     Task UpdateReportViews();
     Task<ReportModel> GetReportById(string uid);
@@ -32,5 +38,8 @@ public interface IReportsFactory
     /// </summary>
     Task<bool> HasReportChangedAsync(ReportModel report);
     
+    /// <summary>
+    /// Returns report hashes keyed by string, per the dictionary type.
+    /// </summary>
     Task<Dictionary<string, string>> GetAllReportHashesAsync();
 }

@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Android.OS;
 using DordeVik.Interfaces;
-using CaltaLix.Models.Common;
 using CaltaLix.Models.Report;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.ApplicationModel;

@@ -1,7 +1,6 @@
 using Android.Content;
 using Android.OS;
 using DordeVik;
-using DordeVik.Core.Constants;
 using CaltaLix.Interfaces;
 
 using Microsoft.Extensions.Logging;

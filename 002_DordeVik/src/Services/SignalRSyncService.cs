@@ -15,7 +15,9 @@ namespace DordeVik.Services;
 /// </summary>
 public class SignalRSyncService : IServerExchange, IDisposable
 {
-    public static readonly string UriServer = Debugger.IsAttached ? UriServerLocal : UriServerLocal;
+    public static readonly string UriServer = Environment.GetEnvironmentVariable("DORDEVIK_SERVER_URL") is { Length: > 0 } url
+        ? url.TrimEnd('/') + "/"
+        : Debugger.IsAttached ? UriServerLocal : UriServerLocal;
     private static readonly string HubUrl = UriServer + "hubs/sync";
 
     private IReportsFactory reportsFactory;

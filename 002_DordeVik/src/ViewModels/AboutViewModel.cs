@@ -21,7 +21,7 @@ public partial class AboutViewModel : BaseViewModel
     private async Task OpenWeb()
     {
         await Browser.Default.OpenAsync(
-            url: "https://aka.ms/xamain-quickstart",
+            uri: "https://aka.ms/xamain-quickstart",
             launchMode: BrowserLaunchMode.SystemPreferred
         );
     }

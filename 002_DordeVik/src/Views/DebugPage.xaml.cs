@@ -1,7 +1,5 @@
 using CaltaLix;
 using CaltaLix.Models;
-using NorriRio.Attributes;
-using NorriRio.Models;
 
 namespace DordeVik.Views;
 

@@ -105,7 +105,7 @@ public partial class InspectionsPage : ContentPage
 
     private void Vm_ShowComplitedTapped(object sender, EventArgs e)
     {
-        _currentState = ReportState.Complited;
+        _currentState = ReportState.Complite;
         RedrawReports();
     }
 

@@ -45,6 +45,9 @@ public partial class LoadingPage : ContentPage
             await Task.Delay(100);
             
             await _loginStorage.LoadLoginAsync();
+
+            StatusLabel.Text = "Подготовка базы данных...";
+            await _migrationService.MigrateDatabaseAsync();
             
             
             StatusLabel.Text = "Подключение к серверу...";

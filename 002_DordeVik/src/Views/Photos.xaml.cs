@@ -1,5 +1,4 @@
 using DordeVik.ViewModels;
-using DordeVik.Views.Popups;
 using CaltaLix.Interfaces;
 using CaltaLix.Models.Field;
 using CaltaLix.Models.Report;
@@ -16,7 +15,7 @@ public partial class PhotosPage : ContentPage
 	{
 		// Only photo fields are accepted, because DrawImages reads the field value as a list of
 		// photo file names.
-		if (field.InputType() != CaltaLix.Models.Field.FieldInputType.Photo)
+		if (field.InputType() != CaltaLix.Models.Field.FieldInputType.PhotoInline)
 		{
 			throw new ArgumentException("Field must be photo");
 		}

@@ -1,4 +1,3 @@
-using CaltaLix.Data.Models;
 using CaltaLix.Models.Field;
 using CaltaLix.Models.Report;
 

@@ -197,6 +197,7 @@ public class ReportPage : ContentPage
             switch (field.InputType())
             {
                 case FieldInputType.None:
+                case FieldInputType.Vin:
                     // Uses the URL keyboard, which has no autocorrect, for fields with input type
                     // None.
                     var entryView = new EntryView(field, _report, keyboard: Keyboard.Url);
@@ -205,83 +206,79 @@ public class ReportPage : ContentPage
                     };
                     view = entryView;
                     break;
-                case FieldInputType.Area:
+                case FieldInputType.Text:
                     view = new EditorView(field, _report);
                     break;
-                case FieldInputType.Text:
+                case FieldInputType.Date:
                     view = new DateView(field, _report);
                     break;
                 case FieldInputType.Picker:
                     view = new PickerView(field, _report);
                     break;
-                case FieldInputType.HardCoded:
+                case FieldInputType.Header:
                     view = new Label
                     {
                         HorizontalTextAlignment = TextAlignment.Center,
                         Text = field.FieldId.GetName()
                     };
                     break;
-                case FieldInputType.Photo:
+                case FieldInputType.PhotoInline:
                     view = new PhotoInlineView(field, _report);
                     break;
                 case FieldInputType.Number:
                     view = new EntryView(field, _report, keyboard: Keyboard.Numeric);
                     break;
-                case FieldInputType.CheckboxMulti2Ans:
-                case FieldInputType.Checkbox2AnsUnexpected:
+                case FieldInputType.Choise2Window:
+                case FieldInputType.Choise2OilNech:
                     view = new Multiselect2ChoiseView(field, _report);
                     break;
-                case FieldInputType.Checkbox3Ans:
-                case FieldInputType.Checkbox3AnsUnexpected:
-                case FieldInputType.Checkbox3AnsWithAlarmAndNotExistsAsDefect:
-                case FieldInputType.Checkbox4AnsUnexpected:
-                case FieldInputType.Checkbox3AnsStickers:
-                case FieldInputType.Checkbox4AnsWithComplexity:
-                case FieldInputType.CheckboxMulti3Ans:
-                case FieldInputType.Checkbox3AnsSetOfWheels:
-                case FieldInputType.Checkbox3AnsTechState:
-                case FieldInputType.Checkbox3AnsWithYetOrUnexpected:
+                case FieldInputType.MultiselectDot:
+                case FieldInputType.MultiselectGur:
+                case FieldInputType.MultiselectWetEngine:
+                case FieldInputType.MultiselectBelts:
+                case FieldInputType.MultiselectTurbo:
+                case FieldInputType.MultiselectDiskBrake:
+                case FieldInputType.MultiselectWheelBearing:
+                case FieldInputType.MultiselectSilent:
+                case FieldInputType.MultiselectEnginePallet:
+                case FieldInputType.MultiselectPoliceShield:
+                case FieldInputType.MultiselectNormNotNormAbsent:
                     view = new Multiselect3ChoiceView(field, _report);
                     break;
-                case FieldInputType.CheckboxMulti2AnsPlusLoadButton:
-                case FieldInputType.CheckboxMulti3AnsLoadButton:
-                case FieldInputType.Checkbox3AnsPlusNotExists:
-                case FieldInputType.SortableMultiCheckbox:
+                case FieldInputType.MultiselectOil:
+                case FieldInputType.MultiselectAntifreeze:
+                case FieldInputType.MultiselectRadiators:
+                case FieldInputType.MultiselectCondition:
                     view = new MultiselectTopView(field, _report);
                     break;
-                case FieldInputType.Checkbox3AnsCompass:
-                case FieldInputType.Checkbox3AnsSidesCar:
-                case FieldInputType.Checkbox2AnsNameText:
-                case FieldInputType.Checkbox2Ans:
-                case FieldInputType.Checkbox2AnsHailDamaged:
-                case FieldInputType.Checkbox3AnsFrameWrong:
-                case FieldInputType.Checkbox2AnsBurneState:
-                case FieldInputType.Checkbox3AnsRustPresence:
-                case FieldInputType.Checkbox3AnsSurface:
-                case FieldInputType.Checkbox2AnsWithAlarm:
-                case FieldInputType.Checkbox2AnsLimited:
-                case FieldInputType.Checkbox3GlassDefect:
-                case FieldInputType.Checkbox3AnsOpenedBefore:
-                case FieldInputType.Checkbox3AnsSidesSelect:
-                case FieldInputType.Checkbox4AnsTimeSign:
-                case FieldInputType.Checkbox2AnsSides:
-                case FieldInputType.Checkbox3AnsCondition:
-                case FieldInputType.Checkbox2AnsWithAlarm2:
-                case FieldInputType.Checkbox2AnsCondition:
-                case FieldInputType.Checkbox3AnsBeamCondition:
-                case FieldInputType.Checkbox3AnsBasement:
-                case FieldInputType.Checkbox3AnsFront:
+                case FieldInputType.Select2ColdStart:
+                case FieldInputType.Select2UnderhoodSounds:
+                case FieldInputType.Select2Vibrations:
+                case FieldInputType.Select2Gases:
+                case FieldInputType.SelectWorkNotWork:
+                case FieldInputType.SelectNormNotNorm:
+                case FieldInputType.SelectLightNotLight:
+                case FieldInputType.SelectRemoveMarks:
+                case FieldInputType.Select2WheelDamper:
+                case FieldInputType.Select2OkBacklash:
+                case FieldInputType.Select2StabilizerSleeve:
+                case FieldInputType.Select2Limitations:
+                case FieldInputType.Select2HavePts:
+                case FieldInputType.Select2RepairCalc:
+                case FieldInputType.Select2MileageFail:
+                case FieldInputType.Select2HaveDtp:
+                case FieldInputType.Select2UrFace:
+                case FieldInputType.Select2HasDtpGibdd:
+                case FieldInputType.Select2Wanted:
+                case FieldInputType.Select2NoYes:
                     view = new Select2ChoiseView(field, _report);
                     break;
-                case FieldInputType.Checkbox2AnsBlocked:
+                case FieldInputType.SelectYesNo:
                     view = new SelectYesNoView(field, _report);
                     break;
                 case FieldInputType.DynamicDefect:
                     view = new DefectsTopView(field, _report);
                     break;
-                case FieldInputType.WheelDiameter:
-                    // WheelDiameter fields get no view and are not registered in _reportViews.
-                    continue;
                 case FieldInputType.BrandModel:
                     view = new BrandModelTopView(_report);
                     break;
@@ -306,7 +303,7 @@ public class ReportPage : ContentPage
 
         // Only the PhotoReport category gets the upload and download controls. Every other
         // category gets buttons to continue and to finish.
-        if (category == CategoryType.PhotoReport)
+        if (category == CategoryType.FinishShort)
         {
             var infoLabel = new Label
             {
@@ -435,7 +432,7 @@ public class ReportPage : ContentPage
                     _logger.LogDebug("Download file {FileName}", filePath);
                     // The report is marked Completed and saved only after the file has downloaded.
                     // A failure earlier in the handler leaves the state as it was.
-                    _report.State = ReportState.Completed;
+                    _report.State = ReportState.Complite;
                     await _reportsFactory.SaveReportAsync(_report);
 
                     downloadProgressBar.IsVisible = false;
@@ -486,12 +483,12 @@ public class ReportPage : ContentPage
                 Margin = new Thickness(0, 20, 0, 20)
             };
             // Opens a new page for the category that comes after the current one in the ordered
-            // list. For the last category, cat stays CategoryType.None. The push makes this page
+            // list. For the last category, cat stays CategoryType.FinishShort. The push makes this page
             // disappear, which triggers its flush and save.
             downloadButton.Clicked += async (s, args) =>
             {
                 var isNext = false;
-                var cat = CategoryType.None;
+                var cat = CategoryType.FinishShort;
                 foreach (var i in Categories.GetCategoryTypesOrdered())
                 {
                     if (isNext)
@@ -521,9 +518,9 @@ public class ReportPage : ContentPage
                 // Completing switches the report to the Complete type before going to the
                 // PhotoReport page. In GenButtons, only Partly reports have their category buttons
                 // cut off after VinCheck.
-                _report.ReportType = ReportType.Complete;
+                _report.ReportType = ReportType.Full;
                 
-                await Navigation.PushAsync(new ReportPage(_report, CategoryType.PhotoReport));
+                await Navigation.PushAsync(new ReportPage(_report, CategoryType.FinishShort));
             };
             MainStack.Children.Add(downloadButton);
         }
@@ -568,7 +565,7 @@ public class ReportPage : ContentPage
             };
             result.Add(button);
             // Partly reports show category buttons only up to and including VinCheck.
-            if (_report.ReportType == ReportType.Partly && cat == CategoryType.VinCheck)
+            if (_report.ReportType == ReportType.Tiny && cat == CategoryType.History)
             {
                 return result;
             }
@@ -583,7 +580,7 @@ public class ReportPage : ContentPage
     /// </summary>
     public void GetTopScroll(CategoryType category)
     {
-        if (category == CategoryType.PhotoReport)
+        if (category == CategoryType.FinishShort)
         {
             ScrollViewTopButtons.Content = null;
             return;
@@ -628,7 +625,7 @@ public class ReportPage : ContentPage
             {
                 new Setter
                 {
-                    Property = Label.TextColorProperty, Value = Android.Graphics.Color.Black
+                    Property = Label.TextColorProperty, Value = Colors.Black
                 },
                 new Setter
                 {
@@ -644,7 +641,7 @@ public class ReportPage : ContentPage
             {
                 new Setter
                 {
-                    Property = Label.TextColorProperty, Value = Android.Graphics.Color.Black
+                    Property = Label.TextColorProperty, Value = Colors.Black
                 },
                 new Setter
                 {
@@ -660,7 +657,7 @@ public class ReportPage : ContentPage
             {
                 new Setter
                 {
-                    Property = Label.TextColorProperty, Value = Android.Graphics.Color.Black
+                    Property = Label.TextColorProperty, Value = Colors.Black
                 },
                 new Setter
                 {
@@ -676,7 +673,7 @@ public class ReportPage : ContentPage
             {
                 new Setter
                 {
-                    Property = Label.TextColorProperty, Value = Android.Graphics.Color.Black
+                    Property = Label.TextColorProperty, Value = Colors.Black
                 },
                 new Setter
                 {
@@ -692,7 +689,7 @@ public class ReportPage : ContentPage
             {
                 new Setter
                 {
-                    Property = Label.TextColorProperty, Value = Android.Graphics.Color.Black
+                    Property = Label.TextColorProperty, Value = Colors.Black
                 },
                 new Setter
                 {

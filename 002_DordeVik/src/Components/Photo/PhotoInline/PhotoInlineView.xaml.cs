@@ -1,10 +1,10 @@
 #nullable disable
 
-using DordeVik.Extensions;
 using DordeVik.Helpers;
 using DordeVik.Interfaces;
 using Microsoft.Maui.Controls.Xaml;
 using CaltaLix.Models.Field;
+using CaltaLix.Models.Field.FieldsConstarains;
 using CaltaLix.Models.Report;
 using CaltaLix.Services;
 using DordeVik.Views;
@@ -36,7 +36,7 @@ public partial class PhotoInlineView : ContentView
 
         // Screenshot items hide the camera button and accept gallery images only; the flag is also
         // passed on to CameraPage.
-        _isScreenshot = FieldsConstarains.PhotosConstrains.IsScreenshot(_field.FieldId);
+        _isScreenshot = PhotosConstrains.IsScreenshot(_field.FieldId);
         ButtonTakePhoto.IsVisible = !_isScreenshot;
 
         // This view subscribes to the report's change event and never unsubscribes in the shown
@@ -61,7 +61,7 @@ public partial class PhotoInlineView : ContentView
         // The caption is rebuilt on every redraw so the counter, for example "(3/10)", matches the
         // current photo list.
         Caption.Text = CaltaLix.Data.Lang.Names.GetName(_field.FieldId) + " " +
-                       $"({PhotoHelper.GetPhotoCount(_field)}/{FieldsConstarains.PhotosConstrains.MaxPhotoCount(_field.FieldId)})";
+                       $"({PhotoHelper.GetPhotoCount(_field)}/{PhotosConstrains.MaxPhotoCount(_field.FieldId)})";
     }
 
     private async Task  HandlePhotoLongPress(string filename, string path)
@@ -320,7 +320,7 @@ public partial class PhotoInlineView : ContentView
                 // The limit is checked again before every picked image, because each SavePhoto
                 // raises the count; with a limit of 10, 8 stored and 5 picked, 2 are saved and the
                 // alert reports 3 not loaded.
-                if (PhotoHelper.GetPhotoCount(_field) >= FieldsConstarains.PhotosConstrains.MaxPhotoCount(_field.FieldId))
+                if (PhotoHelper.GetPhotoCount(_field) >= PhotosConstrains.MaxPhotoCount(_field.FieldId))
                 {
                      await UserDialogs.Instance.AlertAsync("Загружено максимальное количество фотографий для данного пункта.\r\n" +
                                                                 $"Фотографий не было загружено: {images.Count - i} шт.", "Ошибка");;
@@ -416,7 +416,7 @@ public partial class PhotoInlineView : ContentView
         {
             // Checked before opening the camera, so the camera page is never opened once the item
             // is already full.
-            if (PhotoHelper.GetPhotoCount(_field) >= FieldsConstarains.PhotosConstrains.MaxPhotoCount(_field.FieldId))
+            if (PhotoHelper.GetPhotoCount(_field) >= PhotosConstrains.MaxPhotoCount(_field.FieldId))
             {
                 await UserDialogs.Instance.AlertAsync("Сделано максимальное количество фото для данного пункта");
                 return;
