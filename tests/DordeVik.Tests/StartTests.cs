@@ -1,6 +1,7 @@
+using DordeVik.Interfaces;
+using DordeVik.ViewModels;
 using DordeVik.Views;
 using DordeVik.Views.Login;
-using Microsoft.Maui.Controls;
 using Xunit;
 
 namespace DordeVik.Tests;
@@ -11,11 +12,28 @@ public class StartTests(PhoneFixture fixture)
     [Fact]
     public void StartShowsLoadingThenLoginWhenNobodyIsLoggedIn()
     {
+        new AccountTests(fixture).OnLoginPage();
+        fixture.Restart();
         fixture.Phone.WaitFor<LoginPage>();
 
         var pages = fixture.Phone.AppearedPages.Select(z => z.GetType()).ToList();
         Assert.Equal(typeof(LoadingPage), pages[0]);
         Assert.True(pages.IndexOf(typeof(AppShell)) < pages.IndexOf(typeof(LoginPage)));
-        Assert.IsType<LoginPage>(fixture.OnMain(() => Shell.Current.CurrentPage));
+        fixture.WaitForPage<LoginPage>();
+    }
+
+    [Fact]
+    public void SavedSessionStartsOnHomeWithGreetingAndServer()
+    {
+        var accounts = new AccountTests(fixture);
+        accounts.Register("Анна", "Смирнова", "anna.start@example.com", "pass-1", "pass-1");
+        fixture.WaitForPage<AboutPage>();
+
+        fixture.Restart();
+
+        var home = fixture.WaitForPage<AboutPage>();
+        PhoneFixture.Eventually(() => fixture.OnMain(() => ((AboutViewModel)home.BindingContext).Login) == "Анна Смирнова");
+        PhoneFixture.Eventually(() => fixture.Service<IServerExchange>().IsValidate);
+        Assert.DoesNotContain(fixture.Phone.AppearedPages, z => z is LoginPage);
     }
 }
