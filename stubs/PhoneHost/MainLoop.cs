@@ -70,6 +70,12 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
     /// </summary>
     public T Invoke<T>(Func<Task<T>> function)
     {
+        if (!IsDispatchRequired)
+        {
+            var task = function();
+            if (!task.IsCompleted) throw new InvalidOperationException("The main thread cannot wait for itself");
+            return task.Result;
+        }
         var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         Dispatch(async () =>
         {

@@ -125,6 +125,8 @@ public sealed class Phone
         {
             shell.Navigated -= Shell_Navigated;
             shell.Navigated += Shell_Navigated;
+            shell.Navigating -= Shell_Navigating;
+            shell.Navigating += Shell_Navigating;
             Loop.Dispatch(() => CreateShellContent(shell));
         }
     }
@@ -145,6 +147,12 @@ public sealed class Phone
     }
 
     void Shell_Navigated(object? sender, ShellNavigatedEventArgs e) => CreateShellContent((Shell)sender!);
+
+    /// <summary>
+    /// Shell tells that it navigated only once the new section's page has appeared, so the page is
+    /// created as soon as the section is switched, as the renderer does.
+    /// </summary>
+    void Shell_Navigating(object? sender, ShellNavigatingEventArgs e) => Loop.Dispatch(() => CreateShellContent((Shell)sender!));
 
     /// <summary>
     /// What the platform renderer does when Shell shows a section: it creates its content page.

@@ -36,6 +36,7 @@ namespace Server
             app.UseAuthorization();
             MapAuth(app);
             MapReports(app);
+            MapFiles(app);
             app.MapHub<SyncHub>("/hubs/sync");
             return app;
         }
@@ -83,6 +84,41 @@ namespace Server
                 await using (var stream = File.Create(path)) await file.CopyToAsync(stream);
                 return Results.Ok(new { file = Path.GetFileName(path) });
             }).RequireAuthorization().DisableAntiforgery();
+        }
+
+        /// <summary>
+        /// The cars list, the app's update and the log archives, as files of the data folder.
+        /// </summary>
+        static void MapFiles(WebApplication app)
+        {
+            app.MapGet("/api/cars", (ServerData data) =>
+            {
+                var path = Path.Combine(data.Root, "cars.json");
+                return File.Exists(path) ? Results.File(path, "application/json") : Results.NotFound();
+            });
+            // update/version.json holds the newest version; without it there is no update.
+            app.MapGet("/api/update/check", (ServerData data, HttpRequest request) =>
+            {
+                var path = Path.Combine(data.Root, "update", "version.json");
+                if (!File.Exists(path)) return Results.NotFound();
+                var version = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path))!.AsObject();
+                if (string.IsNullOrWhiteSpace((string?)version["DownloadUrl"]))
+                    version["DownloadUrl"] = $"{request.Scheme}://{request.Host}/api/update/apk";
+                return Results.Text(version.ToJsonString(), "application/json");
+            });
+            app.MapGet("/api/update/apk", (ServerData data) =>
+            {
+                var folder = Path.Combine(data.Root, "update");
+                var apk = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.apk").FirstOrDefault() : null;
+                return apk != null ? Results.File(apk, "application/vnd.android.package-archive") : Results.NotFound();
+            });
+            app.MapPost("/api/logs", async (HttpRequest request, ServerData data) =>
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(data.Root, "logs")).FullName;
+                var path = Path.Combine(folder, $"logs_{DateTime.UtcNow:yyyyMMdd_HHmmss_fff}.zip");
+                await using (var file = File.Create(path)) await request.Body.CopyToAsync(file);
+                return Results.Ok();
+            });
         }
 
         static async Task<IResult> SaveReport(HttpRequest request, ReportStore reports, ClaimsPrincipal user)

@@ -71,8 +71,7 @@ public static class PhotoHelper
 
             await fileWorker.WriteAllBytes(dest, photo);
             
-            // Only the first generated name is stored, even when dest received a new suffix above.
-            fieldData.Add(photoFilename);
+            fieldData.Add(Path.GetFileName(dest));
 
             var bmp = await BitmapFactory.DecodeFileAsync(dest);
             var ico = dest.Replace(".jpg", "_ico.jpg");

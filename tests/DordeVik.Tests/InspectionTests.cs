@@ -1,0 +1,193 @@
+using CaltaLix.Models.Field;
+using CaltaLix.Models.Report;
+using DordeVik.Components;
+using DordeVik.Components.DynamicDefect;
+using DordeVik.Components.Multiselect;
+using DordeVik.Components.Photo.PhotoInline;
+using DordeVik.Views;
+using DordeVik.Views.Report;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Maui.Controls;
+using SkiaSharp;
+using Xunit;
+
+namespace DordeVik.Tests;
+
+[Collection("Phone")]
+public class InspectionTests(PhoneFixture fixture)
+{
+    /// <summary>
+    /// A new user starts an inspection from the home page.
+    /// </summary>
+    ReportPage StartInspection(string email)
+    {
+        new AccountTests(fixture).Register("Мария", "Котова", email, "secret-1", "secret-1");
+        var home = fixture.WaitForPage<AboutPage>();
+        Click(home, "Начать осмотр");
+        return fixture.WaitForPage<ReportPage>();
+    }
+
+    void Click(Element root, string text) =>
+        fixture.OnMain(() => { PhoneFixture.Find<Button>(root, z => z.Text == text).SendClicked(); return true; });
+
+    static ReportModel? Stored(string uniqueId)
+    {
+        using var db = new DordeVik.ApplicationContext();
+        return db.Reports.Include(z => z.Fields).FirstOrDefault(z => z.UniqueId == uniqueId);
+    }
+
+    ReportModel ReportOf(ReportPage page) =>
+        (ReportModel)typeof(ReportPage).GetField("_report", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(page)!;
+
+    /// <summary>
+    /// The view that the report page made for the field.
+    /// </summary>
+    TView FieldView<TView>(Page page, FieldId fieldId) where TView : View => fixture.OnMain(() =>
+        (TView)((Dictionary<FieldId, View>)typeof(ReportPage).GetField("_reportViews", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .GetValue(page)!)[fieldId]);
+
+    void Type(View view, string text) => fixture.OnMain(() => { PhoneFixture.Find<InputView>(view).Text = text; return true; });
+
+    [Fact]
+    public void InspectionFilledAcrossCategoriesIsStored()
+    {
+        var common = StartInspection("maria.fill@example.com");
+        var report = ReportOf(common);
+        Type(FieldView<EntryView>(common, FieldId.Mileage), "85000");
+        fixture.OnMain(() => { PhoneFixture.Find<Picker>(FieldView<PickerView>(common, FieldId.Year)).SelectedIndex = 3; return true; });
+
+        Click(common, "Продолжить осмотр");
+        var inspection = fixture.WaitForPage<ReportPage>();
+        Assert.NotSame(common, inspection);
+        Type(FieldView<EditorView>(inspection, FieldId.CommentAllElements), "Царапина на двери");
+        Click(inspection, "Завершить осмотр");
+        var finish = fixture.WaitForPage<ReportPage>();
+        Assert.NotSame(inspection, finish);
+
+        PhoneFixture.Eventually(() => Stored(report.UniqueId) is { } stored && stored.ReportType == ReportType.Full &&
+            stored[FieldId.Mileage] == "85000" && stored[FieldId.Year] == "2008" &&
+            stored[FieldId.CommentAllElements] == "Царапина на двери" && stored.CreatorId == report.CreatorId);
+    }
+
+    [Fact]
+    public void VinIsStoredCleaned()
+    {
+        var common = StartInspection("maria.vin@example.com");
+        Type(FieldView<EntryView>(common, FieldId.Vin), "xta 2109O 0000 123456");
+        Assert.Equal("XTA21090000123456", fixture.OnMain(() => PhoneFixture.Find<Entry>(FieldView<EntryView>(common, FieldId.Vin)).Text));
+
+        Click(common, "Продолжить осмотр");
+        PhoneFixture.Eventually(() => Stored(ReportOf(common).UniqueId)?[FieldId.Vin] == "XTA21090000123456");
+    }
+
+    [Fact]
+    public void PhotosFromCameraAndGalleryAreKeptUpToTheLimit()
+    {
+        var common = StartInspection("maria.photo@example.com");
+        var report = ReportOf(common);
+        var field = report.GetFieldModel(FieldId.PhotoCommon)!;
+        var view = FieldView<PhotoInlineView>(common, FieldId.PhotoCommon);
+
+        Click(view, "Сделать фото");
+        var camera = fixture.WaitForPage<CameraPage>();
+        Click(camera, "📷");
+        PhoneFixture.Eventually(() => field.GetFromJson().Count() == 1);
+
+        foreach (var old in Directory.GetFiles(Android.Device.Gallery)) File.Delete(old);
+        for (var i = 0; i < 4; i++) SaveGalleryImage(Path.Combine(Android.Device.Gallery, $"IMG_{i}.jpg"), 1200, 900);
+        fixture.OnMain(() => camera.Navigation.PopAsync());
+        Click(FieldView<PhotoInlineView>(fixture.WaitForPage<ReportPage>(), FieldId.PhotoCommon), "Галерея");
+
+        PhoneFixture.Eventually(() => fixture.Phone.Dialogs.Any(z => z.Contains("Фотографий не было загружено: 1 шт.")));
+        var folder = Path.Combine(App.GetService<CaltaLix.Interfaces.IFileWorker>().GetReportPhotosFolder(report.UniqueId), "PhotoCommon");
+        Assert.Equal(4, field.GetFromJson().Count());
+        foreach (var name in field.GetFromJson())
+        {
+            using var photo = SKBitmap.Decode(Path.Combine(folder, name));
+            Assert.Equal(photo.Width, photo.Height);
+            Assert.True(new FileInfo(Path.Combine(folder, name.Replace(".jpg", "_ico.jpg"))).Length > 0);
+        }
+        PhoneFixture.Eventually(() => Stored(report.UniqueId)?.GetFieldModel(FieldId.PhotoCommon)!.GetFromJson().Count() == 4);
+
+        var first = field.GetFromJson().First();
+        fixture.OnMain(() =>
+        {
+            PhoneFixture.Find<Button>(FieldView<PhotoInlineView>(fixture.CurrentPage, FieldId.PhotoCommon), z => z.Text == "✕").SendClicked();
+            return true;
+        });
+        PhoneFixture.Eventually(() => !field.GetFromJson().Contains(first) && !File.Exists(Path.Combine(folder, first)) &&
+                                      !File.Exists(Path.Combine(folder, first.Replace(".jpg", "_ico.jpg"))));
+    }
+
+    static void SaveGalleryImage(string path, int width, int height)
+    {
+        using var bitmap = new SKBitmap(width, height);
+        using (var canvas = new SKCanvas(bitmap)) canvas.Clear(SKColors.OrangeRed);
+        using var file = File.Create(path);
+        bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 80);
+    }
+
+    [Fact]
+    public void DefectChosenForAUnitIsStored()
+    {
+        var common = StartInspection("maria.defect@example.com");
+        var report = ReportOf(common);
+        Click(common, "Продолжить осмотр");
+        var inspection = fixture.WaitForPage<ReportPage>();
+        var defects = FieldView<DefectsTopView>(inspection, FieldId.BodyDefects);
+        var hood = CaltaLix.Data.Lang.Names.GetName(CaltaLix.Data.Defects.DefectUnit.HoodState);
+
+        fixture.OnMain(() => { var picker = PhoneFixture.Find<Picker>(defects); picker.SelectedItem = hood; return true; });
+        var values = fixture.WaitForPage<MultiselectItemsPage>();
+        fixture.OnMain(() => { values.Data[2].Selected = true; return values.Navigation.PopAsync(); });
+
+        PhoneFixture.Eventually(() => Stored(report.UniqueId)?.GetFieldModel(FieldId.BodyDefects)!.GetFieldValueString()
+            == hood + ":\r\n  - " + CaltaLix.Data.Lang.Names.BodyDefectsRu[2] + "\r\n");
+    }
+
+    [Fact]
+    public void InspectionsListShowsOpensAndDeletesADraft()
+    {
+        var common = StartInspection("maria.list@example.com");
+        var report = ReportOf(common);
+        Type(FieldView<EntryView>(common, FieldId.Mileage), "120000");
+        fixture.OnMain(() => common.Navigation.PopAsync());
+        PhoneFixture.Eventually(() => Stored(report.UniqueId) != null);
+
+        fixture.OnMain(() => Shell.Current.GoToAsync("//InspectionsPage"));
+        var list = fixture.WaitForPage<InspectionsPage>();
+        var vm = (DordeVik.ViewModels.InspectionsViewModel)list.BindingContext;
+        PhoneFixture.Eventually(() => fixture.OnMain(() => vm.Reports.Select(z => z.UniqueId).ToList()).SequenceEqual([report.UniqueId]));
+        Click(list, "Завершенные");
+        Assert.Empty(fixture.OnMain(() => vm.Reports.ToList()));
+        Click(list, "Черновики");
+
+        fixture.OnMain(() => { PhoneFixture.Find<ListView>(list).NotifyRowTapped(0, null); return true; });
+        var opened = fixture.WaitForPage<ReportPage>();
+        Assert.Equal("120000", ReportOf(opened)[FieldId.Mileage]);
+        fixture.OnMain(() => opened.Navigation.PopAsync());
+        fixture.WaitForPage<InspectionsPage>();
+
+        var folder = App.GetService<CaltaLix.Interfaces.IFileWorker>().GetReportsPath() + report.UniqueId;
+        Assert.True(Directory.Exists(folder));
+        fixture.OnMain(() => { vm.DeleteReportCommand.Execute(report.UniqueId); return true; });
+        PhoneFixture.Eventually(() => Stored(report.UniqueId)!.State == ReportState.Removed && !Directory.Exists(folder) &&
+                                      fixture.OnMain(() => vm.Reports.Count) == 0);
+    }
+
+    [Fact]
+    public void CarsListIsRefreshedFromTheServerAndCached()
+    {
+        var cached = Path.Combine(DordeVik.FileWorker.GetValdazoPath(), "cars_data.json");
+        File.Delete(cached);
+        File.WriteAllText(Path.Combine(fixture.ServerData.Root, "cars.json"), """{"data":{"Москвич":["3","6"],"ГАЗ":["Волга"]}}""");
+        var cars = fixture.Service<DordeVik.Data.CarsService>();
+
+        fixture.OnMain(() => cars.Init());
+
+        PhoneFixture.Eventually(() => File.Exists(cached) && cars.GetCarsModels.ContainsKey("Москвич"));
+        File.Delete(Path.Combine(fixture.ServerData.Root, "cars.json"));
+        fixture.OnMain(() => cars.Init());
+        Assert.Equal(["3", "6"], cars.GetCarsModels["Москвич"]);
+    }
+}
