@@ -26,6 +26,7 @@ namespace Server
             builder.Services.AddSingleton(data ?? new ServerData());
             builder.Services.AddSingleton<Accounts>();
             builder.Services.AddSingleton<ReportStore>();
+            builder.Services.AddSingleton<ReportPdfs>();
             builder.Services.AddAuthentication(BearerHandler.Scheme)
                 .AddScheme<AuthenticationSchemeOptions, BearerHandler>(BearerHandler.Scheme, null);
             builder.Services.AddAuthorization();
@@ -84,6 +85,14 @@ namespace Server
                 await using (var stream = File.Create(path)) await file.CopyToAsync(stream);
                 return Results.Ok(new { file = Path.GetFileName(path) });
             }).RequireAuthorization().DisableAntiforgery();
+
+            // The app asks for the PDF with a plain client, so these need no token.
+            app.MapPost("/api/report/prepare/{uid}", (string uid, ReportPdfs pdfs) =>
+                pdfs.Prepare(uid) ? Results.Ok() : Results.NotFound(new { message = "No such report" }));
+            app.MapGet("/api/report/progress/{uid}", (string uid, ReportPdfs pdfs) =>
+                Results.Ok(new CaltaLix.Models.Report.ProgressResponse { Progress = pdfs.Progress(uid) }));
+            app.MapGet("/downloadPdf", (string uid, ReportPdfs pdfs) =>
+                pdfs.Progress(uid) == 100 ? Results.File(pdfs.PdfPath(uid), "application/pdf", uid + ".pdf") : Results.NotFound());
         }
 
         /// <summary>

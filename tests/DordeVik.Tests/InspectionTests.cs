@@ -19,7 +19,7 @@ public class InspectionTests(PhoneFixture fixture)
     /// <summary>
     /// A new user starts an inspection from the home page.
     /// </summary>
-    ReportPage StartInspection(string email)
+    public ReportPage StartInspection(string email)
     {
         new AccountTests(fixture).Register("Мария", "Котова", email, "secret-1", "secret-1");
         var home = fixture.WaitForPage<AboutPage>();
@@ -27,26 +27,26 @@ public class InspectionTests(PhoneFixture fixture)
         return fixture.WaitForPage<ReportPage>();
     }
 
-    void Click(Element root, string text) =>
+    public void Click(Element root, string text) =>
         fixture.OnMain(() => { PhoneFixture.Find<Button>(root, z => z.Text == text).SendClicked(); return true; });
 
-    static ReportModel? Stored(string uniqueId)
+    public static ReportModel? Stored(string uniqueId)
     {
         using var db = new DordeVik.ApplicationContext();
         return db.Reports.Include(z => z.Fields).FirstOrDefault(z => z.UniqueId == uniqueId);
     }
 
-    ReportModel ReportOf(ReportPage page) =>
+    public ReportModel ReportOf(ReportPage page) =>
         (ReportModel)typeof(ReportPage).GetField("_report", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(page)!;
 
     /// <summary>
     /// The view that the report page made for the field.
     /// </summary>
-    TView FieldView<TView>(Page page, FieldId fieldId) where TView : View => fixture.OnMain(() =>
+    public TView FieldView<TView>(Page page, FieldId fieldId) where TView : View => fixture.OnMain(() =>
         (TView)((Dictionary<FieldId, View>)typeof(ReportPage).GetField("_reportViews", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
             .GetValue(page)!)[fieldId]);
 
-    void Type(View view, string text) => fixture.OnMain(() => { PhoneFixture.Find<InputView>(view).Text = text; return true; });
+    public void Type(View view, string text) => fixture.OnMain(() => { PhoneFixture.Find<InputView>(view).Text = text; return true; });
 
     [Fact]
     public void InspectionFilledAcrossCategoriesIsStored()
