@@ -51,6 +51,7 @@ public static class MauiProgram
 		builder.Services.AddTransient<AppShell>();
 		MauiApp app = builder.Build();
 		Services = app.Services;
+		Services.GetRequiredService<LoggingService>().SetLogServerUrl(SignalRSyncService.UriServer + "api/logs");
 		return app;
 	}
 }

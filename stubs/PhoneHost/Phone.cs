@@ -123,6 +123,9 @@ public sealed class Phone
     {
         if (page is Shell shell)
         {
+            // The renderer enables the shell on screen, so its own alerts can be shown.
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public)!
+                .SetValue(shell, true);
             shell.Navigated -= Shell_Navigated;
             shell.Navigated += Shell_Navigated;
             shell.Navigating -= Shell_Navigating;
