@@ -86,7 +86,7 @@ public class AuthService
     public async Task LogoutAsync()
     {
         var refreshToken = _session?.RefreshToken;
-        await ClearSessionAsync();
+        ClearSession();
         if (refreshToken == null) return;
         try
         {
@@ -154,7 +154,7 @@ public class AuthService
             {
                 // The refresh token was revoked or has expired: the user must sign in again.
                 _logger.LogInformation("Refresh token rejected, signing out");
-                await ClearSessionAsync();
+                ClearSession();
             }
         }
         catch (Exception ex)
@@ -195,7 +195,7 @@ public class AuthService
             new StoredSession { Session = session, AccessTokenExpiresAt = _accessTokenExpiresAt }));
     }
 
-    private Task ClearSessionAsync()
+    private void ClearSession()
     {
         var wasAuthenticated = _session != null;
         _session = null;
@@ -205,7 +205,6 @@ public class AuthService
         {
             AuthenticationStateChanged(this, false);
         }
-        return Task.CompletedTask;
     }
 
     private HttpClient CreateClient()
