@@ -115,6 +115,9 @@ public sealed class Phone
         // The renderer gives a page shown on screen its handler; Shell keeps none here, since its
         // navigation would then wait for a renderer.
         if (page is not Shell && page.Handler == null) page.Handler = new ViewHandler(_context);
+        // Text inputs get theirs too, so that they can take the keyboard focus.
+        foreach (var input in page.GetVisualTreeDescendants().OfType<InputView>().Where(z => z.Handler == null))
+            input.Handler = new ViewHandler(_context);
         lock (_appeared) _appeared.Add(page);
         PageAppeared?.Invoke(this, page);
     }
@@ -218,7 +221,22 @@ public sealed class Phone
         public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
         public void SetVirtualView(IElement view) => VirtualView = (IView)view;
         public void UpdateValue(string property) { }
-        public void Invoke(string command, object? args = null) { }
+        /// <summary>
+        /// A focus request moves the focus to the view; there is no keyboard to show.
+        /// </summary>
+        public void Invoke(string command, object? args = null)
+        {
+            if (command == nameof(IView.Focus) && args is FocusRequest request && VirtualView != null)
+            {
+                VirtualView.IsFocused = true;
+                request.TrySetResult(true);
+            }
+            else if (command == nameof(IView.Unfocus) && VirtualView != null)
+            {
+                VirtualView.IsFocused = false;
+            }
+        }
+
         public void DisconnectHandler() { }
     }
 

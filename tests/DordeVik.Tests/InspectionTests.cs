@@ -128,6 +128,26 @@ public class InspectionTests(PhoneFixture fixture)
     }
 
     [Fact]
+    public void BrandAndModelArePickedFromTheCarsList()
+    {
+        var common = StartInspection("maria.brand@example.com");
+        var report = ReportOf(common);
+        PhoneFixture.Tap(PhoneFixture.Find<View>(FieldView<DordeVik.Components.BrandModel.BrandModelTopView>(common, FieldId.Brand),
+            z => z.GestureRecognizers.Count > 0));
+        var page = fixture.WaitForPage<DordeVik.Components.BrandModel.BrandModelPage>();
+        var list = fixture.OnMain(() => PhoneFixture.Find<CollectionView>(page));
+        var brand = fixture.OnMain(() => list.ItemsSource.Cast<string>().First());
+
+        fixture.OnMain(() => { list.SelectedItem = brand; return true; });
+        var models = fixture.Service<DordeVik.Data.CarsService>().GetCarsModels[brand];
+        PhoneFixture.Eventually(() => fixture.OnMain(() => list.ItemsSource.Cast<string>().SequenceEqual(models)));
+        fixture.OnMain(() => { list.SelectedItem = models[0]; return true; });
+
+        fixture.WaitForPage<ReportPage>();
+        PhoneFixture.Eventually(() => Stored(report.UniqueId) is { } stored && stored[FieldId.Brand] == brand && stored[FieldId.Model] == models[0]);
+    }
+
+    [Fact]
     public void DefectChosenForAUnitIsStored()
     {
         var common = StartInspection("maria.defect@example.com");
