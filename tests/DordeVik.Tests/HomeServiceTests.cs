@@ -65,6 +65,7 @@ public class HomeServiceTests(PhoneFixture fixture)
         PhoneFixture.Eventually(() => Android.Device.StartedActivities.Count > installs);
         Assert.Contains(fixture.Phone.Dialogs, z => z.StartsWith("Обновление скачано"));
         PhoneFixture.Eventually(() => fixture.OnMain(() => ((Label)home.FindByName("LabelSyncStatus")).Text) == "✓ Сервер найден");
+        Assert.Equal("Версия: 1.0.0 (0)", fixture.OnMain(() => vm.AppVersion));
         File.Delete(Path.Combine(fixture.ServerData.Root, "update", "version.json"));
     }
 

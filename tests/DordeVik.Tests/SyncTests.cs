@@ -98,6 +98,26 @@ public class SyncTests(PhoneFixture fixture)
     }
 
     [Fact]
+    public void FailedUploadWarnsAndDownloadsNothing()
+    {
+        var page = _inspection.StartInspection("sync.offline@example.com");
+        var report = _inspection.ReportOf(page);
+        var sync = (DordeVik.Services.SignalRSyncService)fixture.Service<IServerExchange>();
+        PhoneFixture.Eventually(() => sync.IsValidate);
+        _inspection.Click(page, "Завершить осмотр");
+        var finish = fixture.WaitForPage<ReportPage>();
+        sync.StopAsync().GetAwaiter().GetResult();
+
+        _inspection.Click(finish, "Скачать отчет");
+
+        PhoneFixture.Eventually(() => fixture.Phone.Dialogs.Contains("Предупреждение: Ошибка загрузки на сервер.\r\n"));
+        Assert.True(fixture.OnMain(() => PhoneFixture.Find<Button>(finish, z => z.Text == "Скачивание...").IsEnabled));
+        Assert.Equal(ReportState.Draft, InspectionTests.Stored(report.UniqueId)!.State);
+        Assert.False(File.Exists(StoredOnServer(report)));
+        Assert.True(sync.ValidateConnection().GetAwaiter().GetResult());
+    }
+
+    [Fact]
     public void DkpTemplateIsFilledWithCityVinAndYear()
     {
         var pdf = new ServerPdf(fixture.ServerData);

@@ -439,7 +439,7 @@ public class SignalRSyncService : IServerExchange, IDisposable
         {
             // The method returns false while the hub is not connected. ForceUploadReports passes
             // that value on to its caller.
-            if (_hubConnection.State != HubConnectionState.Connected)
+            if (_hubConnection?.State != HubConnectionState.Connected)
                 return false;
 
             // Получаем локальные отчёты
