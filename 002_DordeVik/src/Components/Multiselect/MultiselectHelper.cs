@@ -23,15 +23,15 @@ public class MultiselectHelper
     public static string GetImageName(bool isOk, bool isSelect)
     {
         if (isOk && isSelect)
-            return "ok_green.jpg";
+            return "ok_green.png";
 
         else if (isOk && !isSelect)
-            return "ok_grey.jpg";
+            return "ok_grey.png";
 
         else if (!isOk && isSelect)
-            return "cross_red.jpg";
+            return "cross_red.png";
 
         else
-            return "cross_grey.jpg";
+            return "cross_grey.png";
     }
 }
