@@ -15,7 +15,12 @@ public class AccountTests(PhoneFixture fixture)
     public LoginPage OnLoginPage()
     {
         fixture.Phone.WaitFor<AppShell>();
+        var wasLoggedIn = fixture.Service<LoginStorage>().State.User != null;
         fixture.OnMain(() => fixture.Service<LoginStorage>().LogoffAsync());
+        // Logging off stops the sync service in the background; a login right after it would race it.
+        var sync = fixture.Service<DordeVik.Interfaces.IServerExchange>();
+        var connection = sync.GetType().GetField("_hubConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
+        if (wasLoggedIn) PhoneFixture.Eventually(() => connection.GetValue(sync) == null);
         return fixture.WaitForPage<LoginPage>();
     }
 
