@@ -53,8 +53,7 @@ public sealed class Phone
 
     Task<bool> ShowAlert(Page page, AlertArguments args)
     {
-        lock (Dialogs) Dialogs.Add($"{args.Title}: {args.Message}");
-        DialogShown?.Invoke(this, $"{args.Title}: {args.Message}");
+        Record($"{args.Title}: {args.Message}");
         var answer = args.Cancel == null || AnswerAlert(args.Title, args.Message);
         args.SetResult(answer);
         return Task.FromResult(answer);
@@ -62,14 +61,19 @@ public sealed class Phone
 
     Task<string> ShowActionSheet(Page page, ActionSheetArguments args)
     {
-        lock (Dialogs) Dialogs.Add($"{args.Title}: {string.Join(", ", args.Buttons)}");
-        DialogShown?.Invoke(this, $"{args.Title}: {string.Join(", ", args.Buttons)}");
+        Record($"{args.Title}: {string.Join(", ", args.Buttons)}");
         var answer = AnswerActionSheet(args.Title, args.Buttons.ToArray()) ?? args.Cancel;
         args.SetResult(answer);
         return Task.FromResult(answer);
     }
 
     public event EventHandler<string>? DialogShown;
+
+    void Record(string dialog)
+    {
+        lock (Dialogs) Dialogs.Add(dialog);
+        DialogShown?.Invoke(this, dialog);
+    }
 
     /// <summary>
     /// Starts the app as the phone does: the device, the main thread, MauiProgram, the window and
