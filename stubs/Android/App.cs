@@ -62,9 +62,10 @@ namespace Android.App
                 files = files.Take(1).ToList();
             }
 
-            Task.Run(async () =>
+            // Android delivers the result on the main thread once the caller's message has ended.
+            var main = SynchronizationContext.Current;
+            void Answer()
             {
-                await Task.Yield();
                 if (files.Count == 0)
                 {
                     OnActivityResult(requestCode, Result.Canceled, null);
@@ -78,7 +79,16 @@ namespace Android.App
                     data.ClipData = new ClipData(files.Select(z => Net.Uri.FromFile(new Java.IO.File(z))));
                 }
                 OnActivityResult(requestCode, Result.Ok, data);
-            });
+            }
+
+            if (main != null)
+            {
+                main.Post(_ => Answer(), null);
+            }
+            else
+            {
+                Task.Run(Answer);
+            }
         }
 
         static bool IsImage(string path) =>

@@ -105,6 +105,11 @@ public sealed class Phone
         {
             if (e.PropertyName == nameof(Window.Page)) OnPageSet(Window.Page);
         };
+        // A page's text inputs get their handlers as soon as it joins the window, before it appears.
+        Window.DescendantAdded += (_, e) =>
+        {
+            if (e.Element is InputView { Handler: null } input) input.Handler = new ViewHandler(_context);
+        };
         OnPageSet(Window.Page);
         ((IWindow)Window).Created();
         ((IWindow)Window).Activated();
@@ -119,9 +124,6 @@ public sealed class Phone
         // The renderer gives a page shown on screen its handler; Shell keeps none here, since its
         // navigation would then wait for a renderer.
         if (page is not Shell && page.Handler == null) page.Handler = new ViewHandler(_context);
-        // Text inputs get theirs too, so that they can take the keyboard focus.
-        foreach (var input in page.GetVisualTreeDescendants().OfType<InputView>().Where(z => z.Handler == null))
-            input.Handler = new ViewHandler(_context);
         lock (_appeared) _appeared.Add(page);
         PageAppeared?.Invoke(this, page);
     }

@@ -136,6 +136,7 @@ public class InspectionTests(PhoneFixture fixture)
             z => z.GestureRecognizers.Count > 0));
         var page = fixture.WaitForPage<DordeVik.Components.BrandModel.BrandModelPage>();
         var list = fixture.OnMain(() => PhoneFixture.Find<CollectionView>(page));
+        PhoneFixture.Eventually(() => fixture.OnMain(() => PhoneFixture.Find<Entry>(page, z => z.Placeholder == "Марка").IsFocused));
         var brand = fixture.OnMain(() => list.ItemsSource.Cast<string>().First());
 
         fixture.OnMain(() => { list.SelectedItem = brand; return true; });

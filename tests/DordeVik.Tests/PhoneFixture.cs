@@ -60,8 +60,9 @@ public sealed class PhoneFixture : IDisposable
     /// </summary>
     public T WaitForPage<T>() where T : Page
     {
-        Eventually(() => CurrentPage is T);
-        return (T)CurrentPage;
+        T? page = null;
+        Eventually(() => (page = CurrentPage as T) != null);
+        return page!;
     }
 
     public static TView Find<TView>(Element root, Func<TView, bool>? match = null) where TView : Element =>
