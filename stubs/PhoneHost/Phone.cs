@@ -37,6 +37,11 @@ public sealed class Phone
     public event EventHandler<Page>? PageAppeared;
 
     /// <summary>
+    /// The locations that the shell was sent to, in order.
+    /// </summary>
+    public List<string> Navigations { get; } = new();
+
+    /// <summary>
     /// The alerts and action sheets shown, as "title: message".
     /// </summary>
     public List<string> Dialogs { get; } = new();
@@ -164,7 +169,11 @@ public sealed class Phone
     /// Shell tells that it navigated only once the new section's page has appeared, so the page is
     /// created as soon as the section is switched, as the renderer does.
     /// </summary>
-    void Shell_Navigating(object? sender, ShellNavigatingEventArgs e) => Loop.Dispatch(() => CreateShellContent((Shell)sender!));
+    void Shell_Navigating(object? sender, ShellNavigatingEventArgs e)
+    {
+        lock (Navigations) Navigations.Add(e.Target?.Location.OriginalString ?? "");
+        Loop.Dispatch(() => CreateShellContent((Shell)sender!));
+    }
 
     /// <summary>
     /// What the platform renderer does when Shell shows a section: it creates its content page.

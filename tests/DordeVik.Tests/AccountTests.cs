@@ -16,11 +16,13 @@ public class AccountTests(PhoneFixture fixture)
     {
         fixture.Phone.WaitFor<AppShell>();
         var wasLoggedIn = fixture.Service<LoginStorage>().State.User != null;
-        fixture.OnMain(() => fixture.Service<LoginStorage>().LogoffAsync());
-        // Logging off stops the sync service in the background; a login right after it would race it.
+        // A login starts the sync service in the background and logging off stops it; a log-off or a
+        // login in the middle of either would race it.
         var sync = fixture.Service<DordeVik.Interfaces.IServerExchange>();
-        var connection = sync.GetType().GetField("_hubConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
-        if (wasLoggedIn) PhoneFixture.Eventually(() => connection.GetValue(sync) == null);
+        object? Field(string name) => sync.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(sync);
+        if (wasLoggedIn) PhoneFixture.Eventually(() => sync.IsValidate && Field("_syncTask") != null);
+        fixture.OnMain(() => fixture.Service<LoginStorage>().LogoffAsync());
+        if (wasLoggedIn) PhoneFixture.Eventually(() => Field("_hubConnection") == null);
         return fixture.WaitForPage<LoginPage>();
     }
 

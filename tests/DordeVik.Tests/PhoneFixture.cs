@@ -33,7 +33,22 @@ public sealed class PhoneFixture : IDisposable
 
         Phone = Phone.Start();
         // Nobody is logged in on a new device: the start ends on the login page.
+        WaitForStart();
         Phone.WaitFor<Views.Login.LoginPage>();
+    }
+
+    /// <summary>
+    /// A saved session starts on the home page; without one the start ends once the loading page has
+    /// sent the user to the login page, where the home page sent them first.
+    /// </summary>
+    void WaitForStart()
+    {
+        Phone.WaitFor<AppShell>();
+        Eventually(() =>
+        {
+            lock (Phone.Navigations)
+                return Service<LoginStorage>().State.IsLogined || Phone.Navigations.Count(z => z == "//LoginPage") >= 2;
+        });
     }
 
     public string DeviceRoot { get; }
@@ -45,7 +60,11 @@ public sealed class PhoneFixture : IDisposable
     /// <summary>
     /// Starts the app again on the same device, as when the phone restarts it.
     /// </summary>
-    public void Restart() => Phone = Phone.Start();
+    public void Restart()
+    {
+        Phone = Phone.Start();
+        WaitForStart();
+    }
 
     public T OnMain<T>(Func<Task<T>> function) => Phone.Loop.Invoke(function);
     public T OnMain<T>(Func<T> function) => Phone.Loop.Invoke(() => Task.FromResult(function()));
