@@ -39,7 +39,6 @@ public class ServerPdf(ServerData data) : IPdf
     public void CreateDocument()
     {
         _document = new PdfDocument();
-        AddEmptyPage();
     }
 
     public void AddEmptyPage()

@@ -89,7 +89,7 @@ public class SyncTests(PhoneFixture fixture)
         Assert.StartsWith(Path.Combine(Android.Device.ExternalStorage, "Download"), pdf);
         using (var document = PdfDocument.Open(pdf))
         {
-            var text = string.Join(" ", document.GetPages().Select(z => z.Text));
+            var text = document.GetPage(1).Text;
             Assert.Contains("XTA21099012345678", text);
             Assert.Contains("Lada", text);
         }
