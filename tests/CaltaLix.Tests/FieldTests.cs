@@ -59,6 +59,10 @@ public class FieldTests
         Assert.Equal("", Field(FieldId.VinEqual, "").GetFieldValueString());
         Assert.Equal("работает", Field(FieldId.Heater, SelectYesNo.Yes).GetFieldValueString());
         Assert.Equal("не работает", Field(FieldId.Heater, SelectYesNo.No).GetFieldValueString());
+
+        // A field that was never answered may hold null.
+        foreach (var id in new[] { FieldId.OilNeck, FieldId.EnginePallet, FieldId.EngineOil, FieldId.BodyDefects })
+            Assert.Equal("", new FieldModel { FieldId = id, Value = null }.GetFieldValueString());
     }
 
     [Fact]

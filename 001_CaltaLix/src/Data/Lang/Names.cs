@@ -367,7 +367,7 @@ public static class Names
 
         MultiselectWetEngineRu = new List<(string, bool)>
         {
-            ("есть", true), ("нет", false), ("течь масла", false)
+            ("есть", false), ("нет", true), ("течь масла", false)
         };
 
         MultiselectBeltsRu = new List<(string, bool)>

@@ -240,7 +240,7 @@ namespace CaltaLix.Models.Field
                     // entry 0, Ch2 to entry 1, Ch3 to entry 2. Names.MultiValues() must therefore
                     // hold at least three names for every input type listed here. If it holds
                     // fewer, this throws instead of returning text.
-                    Choice3 choice = JsonConvert.DeserializeObject<Choice3>(field.Value);
+                    Choice3 choice = JsonConvert.DeserializeObject<Choice3>(field.Value ?? "");
                     if (choice != null)
                     {
                         if (choice.Ch1)
@@ -269,13 +269,13 @@ namespace CaltaLix.Models.Field
                     // Values of these input types are stored as a JSON list of name and flag
                     // pairs. Only entries with Selected set reach the text, and they keep their
                     // stored order.
-                    List<StringWithBool> choiceCh = JsonConvert.DeserializeObject<List<StringWithBool>>(field.Value);
+                    List<StringWithBool> choiceCh = JsonConvert.DeserializeObject<List<StringWithBool>>(field.Value ?? "");
                     if (choiceCh != null)
                     {
                         result = choiceCh
                             .Where(dataList => dataList.Selected)
                             .Aggregate("", (current, dataList) => current + dataList.Name + ", ");
-                        if (result.Length > 4)
+                        if (result.Length > 2)
                             result = result.Substring(0, result.Length - 2);
                     }
                     break;
@@ -284,7 +284,7 @@ namespace CaltaLix.Models.Field
                     // becomes a header line holding its unit name, followed by an indented line of
                     // the selected values. For example, two selected values give "Unit:\r\n  - a,
                     // b\r\n".
-                    List<Defect> dynamicDefect = JsonConvert.DeserializeObject<List<Defect>>(field.Value);
+                    List<Defect> dynamicDefect = JsonConvert.DeserializeObject<List<Defect>>(field.Value ?? "");
                     if (dynamicDefect != null)
                     {
                         foreach (var defect in dynamicDefect.Where(z => z.Values.Any(x => x.Selected)))
@@ -294,7 +294,7 @@ namespace CaltaLix.Models.Field
                             result += Names.GetName(defect.DefectUnit, NameTarget.UiMobile) + ":\r\n";
                             string res = defect.Values.Where(z => z.Selected).Aggregate("", (current, dataList) => current + dataList.Name + ", ");
                             result += "  - " + res;
-                            if (res.Length > 4)
+                            if (res.Length > 2)
                                 result = result.Substring(0, result.Length - 2);
                             result += "\r\n";
                         }
@@ -362,7 +362,7 @@ namespace CaltaLix.Models.Field
                     // A null deserialization result falls back to an empty Choise2, which yields
                     // an empty string. The Choice3 branch does the same thing with its explicit
                     // null check.
-                    Choise2 choise2 = JsonConvert.DeserializeObject<Choise2>(field.Value) ?? new Choise2();
+                    Choise2 choise2 = JsonConvert.DeserializeObject<Choise2>(field.Value ?? "") ?? new Choise2();
                     if (choise2.Ch1)
                     {
                         result += Names.MultiValues()[field.InputType()][0].name + ", ";

@@ -20,20 +20,25 @@ namespace CaltaLix.Pdf.DkpSaver
             string path2 = last + Guid.NewGuid().ToString();
             File.Copy(templatePath, path2);
 
-            pdf.OpenDocument(path2);
+            try
+            {
+                pdf.OpenDocument(path2);
 
-            // The document must be open on the copy before anything is drawn.
-            FillData(report, pdf);
+                // The document must be open on the copy before anything is drawn.
+                FillData(report, pdf);
 
-            // write result pdf to memory stream
-            MemoryStream ms = new MemoryStream();
-            pdf.Save(ms);
+                // write result pdf to memory stream
+                MemoryStream ms = new MemoryStream();
+                pdf.Save(ms);
 
-            // delete copy file
-            File.Delete(path2);
-
-            // The caller owns and must dispose the returned stream.
-            return ms;
+                // The caller owns and must dispose the returned stream.
+                return ms;
+            }
+            finally
+            {
+                // delete copy file
+                File.Delete(path2);
+            }
         }
 
         private void FillData(ReportModel report, IPdf pdf)

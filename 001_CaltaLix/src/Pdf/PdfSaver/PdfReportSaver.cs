@@ -370,13 +370,13 @@ namespace CaltaLix.Pdf.PdfSaver
                 if (maxItemHeightOne is null)
                     continue;
                 // A negative result means the photo did not fit. A new page is opened and the
-                // photo is redrawn at the top left, with x 15 and y 40. maxItemHeight is not
+                // photo is redrawn at the top left, with x 6 and y 40. maxItemHeight is not
                 // reset, so the tallest photo from the earlier page can still decide the first
                 // row's spacing here.
                 if (maxItemHeightOne is < 0)
                 {
                     y = 40;
-                    index = 15;
+                    index = 6;
                     position = 0;
                     pdf.AddEmptyPage();
                     maxItemHeightOne = pdf.DrawImage(photo2, index, y, 59, report.UniqueId);
@@ -772,15 +772,14 @@ namespace CaltaLix.Pdf.PdfSaver
             if(!CreateAndFillHeaderPage(pdf, CategoryType.CompDiag))
                 return;
 
-            // The first page takes photos 0 to 8. The second page resumes at index 10, so photo 9
-            // is not drawn.
+            // The first page takes photos 0 to 8. The second page resumes at index 9.
             yStart = await DrawImages(yStart, pdf, report.GetFieldModel(FieldId.CompDiagPhoto), report, 0, 9);
 
             yStart = 22.0;
             if (!CreateAndFillHeaderPage(pdf, CategoryType.CompDiag))
                 return;
 
-            yStart = await DrawImages(yStart, pdf, report.GetFieldModel(FieldId.CompDiagPhoto), report, 10);
+            yStart = await DrawImages(yStart, pdf, report.GetFieldModel(FieldId.CompDiagPhoto), report, 9);
             var fields = report.GetFieldsByCategoryOrdered(CategoryType.CompDiag);
 
             foreach (var field in fields)
@@ -827,8 +826,6 @@ namespace CaltaLix.Pdf.PdfSaver
                 return;
 
             yStart = await DrawImages(yStart, pdf, report.GetFieldModel(FieldId.PhotoSalonOther), report, 21, 12);
-            var comment = report.GetFieldModel(FieldId.SalonComment);
-            DrawComment(pdf, comment, yStart, 40);
         }
 
         private async Task Page12(IPdf pdf, ReportModel report)
