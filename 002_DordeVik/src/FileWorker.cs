@@ -164,7 +164,7 @@ namespace DordeVik
                 }
                 else
                 {
-                    path = Android.OS.Environment.DirectoryDocuments;
+                    path = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments).AbsolutePath;
                 }
 
                 var dir = new Java.IO.File(Path.Combine(path + "/", "ValdazoCheck/Reports/"));
@@ -177,9 +177,15 @@ namespace DordeVik
 
 
                 var outs = new Java.IO.FileOutputStream(file);
-                await outs.WriteAsync(stream.ToArray());
-                outs.Flush();
-                outs.Close();
+                try
+                {
+                    await outs.WriteAsync(stream.ToArray());
+                    outs.Flush();
+                }
+                finally
+                {
+                    outs.Close();
+                }
             return file.AbsolutePath;
         }
 

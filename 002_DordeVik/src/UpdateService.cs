@@ -98,10 +98,14 @@ namespace DordeVik
                 _fileWorker.DirectoryCreate(updateFolder);
                 var apkPath = Path.Combine(updateFolder, ApkFileName);
                 var versionPath = Path.Combine(updateFolder, VersionFileName);
-                // Удаляем старый файл, если существует
+                // Удаляем старые файлы, если существуют
                 if (File.Exists(apkPath))
                 {
                     File.Delete(apkPath);
+                }
+                if (File.Exists(versionPath))
+                {
+                    File.Delete(versionPath);
                 }
                 _logger.LogInformation($"Downloading APK from {versionInfo.DownloadUrl}");
                 using var client = _httpClientFactory.CreateClient();

@@ -80,6 +80,12 @@ namespace Android.Graphics
             Native = Native.PostConcat(SKMatrix.CreateRotationDegrees(degrees));
             return true;
         }
+
+        public bool PostScale(float sx, float sy)
+        {
+            Native = Native.PostConcat(SKMatrix.CreateScale(sx, sy));
+            return true;
+        }
     }
 }
 

@@ -1,4 +1,6 @@
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using DordeVik.Interfaces;
 using DordeVik.Services;
 using DordeVik.ViewModels;
@@ -39,6 +41,23 @@ public class HomeServiceTests(PhoneFixture fixture)
         Assert.True(progress.Count > 2 && progress.SequenceEqual(progress.Order()) && progress[^1] == 100);
         updates.InstallApk(apk);
         Assert.Contains(Android.Device.StartedActivities, z => z.Data!.Path == apk && z.Type == "application/vnd.android.package-archive");
+
+        // A later download that breaks off leaves no update to install.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var broken = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            await stream.ReadAsync(new byte[4096]);
+            await stream.WriteAsync("HTTP/1.1 200 OK\r\nContent-Length: 300000\r\n\r\n"u8.ToArray());
+            await stream.WriteAsync(new byte[1000]);
+        });
+        update.DownloadUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/app.apk";
+        Assert.Null(await updates.DownloadApkAsync(update));
+        await broken;
+        listener.Stop();
+        Assert.Null(await updates.GetDownloadedUpdateAsync());
     }
 
     [Fact]
@@ -131,5 +150,12 @@ public class HomeServiceTests(PhoneFixture fixture)
         using (var zip = ZipFile.OpenRead(uploaded)) Assert.Contains(zip.Entries, z => z.Name == "log-20200101.log");
         Assert.False(File.Exists(old));
         Assert.True(File.Exists(Path.Combine(logs.GetLogsPath(), $"log-{DateTime.Now:yyyyMMdd}.log")));
+
+        // A failed upload leaves no archive behind either.
+        var archives = Directory.GetFiles(Path.GetTempPath(), "logs_*.zip");
+        logs.SetLogServerUrl(fixture.ServerUrl + "api/missing");
+        await logs.UploadLogsToServerAsync();
+        logs.SetLogServerUrl(fixture.ServerUrl + "api/logs");
+        Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "logs_*.zip").Except(archives));
     }
 }

@@ -119,7 +119,52 @@ public class InspectionTests(PhoneFixture fixture)
                                       !File.Exists(Path.Combine(folder, first.Replace(".jpg", "_ico.jpg"))));
     }
 
-    static void SaveGalleryImage(string path, int width, int height)
+    [Fact]
+    public void GalleryPhotoIsTurnedUprightAndABrokenOneIsTold()
+    {
+        var common = StartInspection("maria.gallery@example.com");
+        var field = ReportOf(common).GetFieldModel(FieldId.PhotoCommon)!;
+        foreach (var old in Directory.GetFiles(Android.Device.Gallery)) File.Delete(old);
+        using (var bitmap = new SKBitmap(600, 600))
+        {
+            using (var canvas = new SKCanvas(bitmap))
+            {
+                canvas.Clear(SKColors.Blue);
+                canvas.DrawRect(0, 0, 600, 300, new SKPaint { Color = SKColors.Red });
+            }
+            var jpeg = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90).ToArray();
+            // EXIF orientation 3: the phone was upside down.
+            byte[] exif = [0xFF, 0xE1, 0x00, 0x22, .. "Exif\0\0MM\0\x2A\0\0\0\x08"u8, 0, 1, 0x01, 0x12, 0, 3, 0, 0, 0, 1, 0, 3, 0, 0, 0, 0, 0, 0];
+            File.WriteAllBytes(Path.Combine(Android.Device.Gallery, "IMG_0.jpg"), [.. jpeg[..2], .. exif, .. jpeg[2..]]);
+        }
+        File.WriteAllText(Path.Combine(Android.Device.Gallery, "IMG_1.jpg"), "not a picture");
+
+        Click(FieldView<PhotoInlineView>(common, FieldId.PhotoCommon), "Галерея");
+
+        PhoneFixture.Eventually(() => fixture.Phone.Dialogs.Any(z => z.Contains("Обнаружена ошибка при загрузке фото из галереи")));
+        var folder = Path.Combine(App.GetService<CaltaLix.Interfaces.IFileWorker>().GetReportPhotosFolder(ReportOf(common).UniqueId), "PhotoCommon");
+        using var photo = SKBitmap.Decode(Path.Combine(folder, field.GetFromJson().Single()));
+        Assert.True(photo.GetPixel(450, 150).Blue > 200 && photo.GetPixel(150, 450).Red > 200);
+    }
+
+    [Fact]
+    public void FailedFieldSaveIsTriedAgainOnFlush()
+    {
+        var saved = new List<string>();
+        var fails = 1;
+        var saver = new DordeVik.Helpers.Debouncer.DebouncedFieldSaver(async value =>
+        {
+            await Task.Yield();
+            if (fails-- > 0) throw new IOException("database is locked");
+            saved.Add(value);
+        }, TimeSpan.FromMilliseconds(10), "Mileage");
+
+        saver.SaveWithDebounce("85000");
+
+        PhoneFixture.Eventually(() => { saver.FlushPendingSavesAsync().GetAwaiter().GetResult(); return saved.SequenceEqual(["85000"]); }, 5);
+    }
+
+    public static void SaveGalleryImage(string path, int width, int height)
     {
         using var bitmap = new SKBitmap(width, height);
         using (var canvas = new SKCanvas(bitmap)) canvas.Clear(SKColors.OrangeRed);
@@ -191,9 +236,12 @@ public class InspectionTests(PhoneFixture fixture)
 
         var folder = App.GetService<CaltaLix.Interfaces.IFileWorker>().GetReportsPath() + report.UniqueId;
         Assert.True(Directory.Exists(folder));
+        var offMain = false;
+        vm.Reports.CollectionChanged += (_, _) => offMain |= fixture.Phone.Loop.IsDispatchRequired;
         fixture.OnMain(() => { vm.DeleteReportCommand.Execute(report.UniqueId); return true; });
         PhoneFixture.Eventually(() => Stored(report.UniqueId)!.State == ReportState.Removed && !Directory.Exists(folder) &&
                                       fixture.OnMain(() => vm.Reports.Count) == 0);
+        Assert.False(offMain);
     }
 
     [Fact]

@@ -44,6 +44,9 @@ public class ReportPageTests(PhoneFixture fixture)
     public void EveryCategoryPageGivesEachEnabledFieldItsView()
     {
         var report = new ReportModel(true, 1);
+        // A value that was never stored comes back from the database as null.
+        var unanswered = new ReportModel(true, 1);
+        foreach (var field in unanswered.Fields) field.Value = null;
         fixture.OnMain(() =>
         {
             foreach (var category in Categories.GetCategoryTypesOrdered())
@@ -51,6 +54,7 @@ public class ReportPageTests(PhoneFixture fixture)
                 var fields = report.GetFieldsByCategoryOrdered(category).ToList();
                 var views = new CategoryPage(report, category).FieldViews(fields.Count);
                 Assert.Equal(fields.Select(z => ViewFor(z.InputType())), views.Select(z => z.GetType()));
+                Assert.Equal(views.Select(z => z.GetType()), new CategoryPage(unanswered, category).FieldViews(fields.Count).Select(z => z.GetType()));
             }
             return true;
         });
@@ -62,6 +66,7 @@ public class ReportPageTests(PhoneFixture fixture)
         var report = new ReportModel(true, 1);
         var touched = new List<FieldModel>();
         var entries = new List<EntryView>();
+        Multiselect3ChoiceView? wetEngine = null;
         fixture.OnMain(() =>
         {
             foreach (var category in Categories.GetCategoryTypesOrdered())
@@ -72,12 +77,15 @@ public class ReportPageTests(PhoneFixture fixture)
                 {
                     if (Touch(views[i], fields[i])) touched.Add(fields[i]);
                     if (views[i] is EntryView entry) entries.Add(entry);
+                    if (fields[i].FieldId == FieldId.WetEngine) wetEngine = (Multiselect3ChoiceView)views[i];
                 }
             }
             return true;
         });
         foreach (var entry in entries) await entry.DebouncedSaver.FlushPendingSavesAsync();
 
+        // The first answer, sweating present, is a fault.
+        Assert.Equal("cross_red.png", fixture.OnMain(() => ((FileImageSource)((Image)wetEngine!.FindByName("Image1")).Source).File));
         var kinds = touched.Select(z => ViewFor(z.InputType())).Distinct().ToList();
         Assert.True(kinds.Count == 6, string.Join(", ", kinds.Select(z => z.Name)));
         PhoneFixture.Eventually(() =>

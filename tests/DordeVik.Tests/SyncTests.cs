@@ -2,6 +2,7 @@ using CaltaLix.Models.Field;
 using CaltaLix.Models.Report;
 using CaltaLix.Pdf;
 using CaltaLix.Pdf.DkpSaver;
+using CaltaLix.Pdf.PdfSaver;
 using DordeVik.Components;
 using DordeVik.Interfaces;
 using DordeVik.Views;
@@ -50,6 +51,11 @@ public class SyncTests(PhoneFixture fixture)
         Thread.Sleep(1500);
         Assert.True(Upload());
         Assert.Equal(written, (File.GetLastWriteTimeUtc(StoredOnServer(report)), File.GetLastWriteTimeUtc(photo)));
+
+        // The photo and its thumbnail are on the phone; the server lacks the photo again.
+        File.Delete(photo);
+        var sync = (DordeVik.Services.SignalRSyncService)fixture.Service<IServerExchange>();
+        Assert.Equal((1, 2), sync.GetReportUploadStatusAsync(report.UniqueId).GetAwaiter().GetResult());
     }
 
     [Fact]
@@ -111,10 +117,30 @@ public class SyncTests(PhoneFixture fixture)
         _inspection.Click(finish, "Скачать отчет");
 
         PhoneFixture.Eventually(() => fixture.Phone.Dialogs.Contains("Предупреждение: Ошибка загрузки на сервер.\r\n"));
-        Assert.True(fixture.OnMain(() => PhoneFixture.Find<Button>(finish, z => z.Text == "Скачивание...").IsEnabled));
+        Assert.True(fixture.OnMain(() => PhoneFixture.Find<Button>(finish, z => z.Text == "Скачать отчет").IsEnabled));
         Assert.Equal(ReportState.Draft, InspectionTests.Stored(report.UniqueId)!.State);
         Assert.False(File.Exists(StoredOnServer(report)));
+        sync.StopAsync().GetAwaiter().GetResult();
         Assert.True(sync.ValidateConnection().GetAwaiter().GetResult());
+    }
+
+    [Fact]
+    public async Task EveryComputerDiagnosticsPhotoIsPrinted()
+    {
+        var data = new ServerData(Directory.CreateTempSubdirectory().FullName);
+        var report = new ReportModel(true, 1);
+        var names = Enumerable.Range(0, 10).Select(z => $"diag_{z}.jpg").ToList();
+        foreach (var name in names)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(data.PhotoPath(report.UniqueId, FieldId.CompDiagPhoto, name))!);
+            InspectionTests.SaveGalleryImage(data.PhotoPath(report.UniqueId, FieldId.CompDiagPhoto, name), 321, 241);
+        }
+        report.GetFieldModel(FieldId.CompDiagPhoto)!.SetByJson(names);
+
+        using var pdf = await new PdfReportSaver().CreateReport(report, new ServerPdf(data), "Иван Петров");
+
+        using var document = PdfDocument.Open(pdf!.ToArray());
+        Assert.Equal(10, document.GetPages().Sum(z => z.GetImages().Count(image => image.WidthInSamples == 321)));
     }
 
     [Fact]

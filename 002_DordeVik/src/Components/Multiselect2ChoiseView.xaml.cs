@@ -25,7 +25,7 @@ public partial class Multiselect2ChoiseView : ContentView
 
         // The setter needs _field and the named images, so this runs after the fields are set and
         // InitializeComponent.
-        Data = JsonConvert.DeserializeObject<Choise2>(field.Value);
+        Data = JsonConvert.DeserializeObject<Choise2>(field.Value ?? "");
 
         Label1.Text = Names.MultiValues()[field.InputType()][0].Item1;
         Label2.Text = Names.MultiValues()[field.InputType()][1].Item1;

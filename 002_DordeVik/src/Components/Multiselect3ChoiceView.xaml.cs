@@ -27,7 +27,7 @@ public partial class Multiselect3ChoiceView
         InitializeComponent();
         // Data is set through the property so the images, the field value and DataChanged are all
         // updated. A null result from deserializing becomes an empty Choice3.
-        Data = JsonConvert.DeserializeObject<Choice3>(field.Value);
+        Data = JsonConvert.DeserializeObject<Choice3>(field.Value ?? "");
         Label1.Text = Names.MultiValues()[field.InputType()][0].Item1;
         Label2.Text = Names.MultiValues()[field.InputType()][1].Item1;
         Label3.Text = Names.MultiValues()[field.InputType()][2].Item1;

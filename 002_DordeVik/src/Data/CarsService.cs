@@ -57,7 +57,8 @@ public class CarsService
         if (_fileWorker.FileExists(filePath))
             try
             {
-                var localData = await JsonSerializer.DeserializeAsync<CarsData>(_fileWorker.GetStream(filePath));
+                await using var stream = _fileWorker.GetStream(filePath);
+                var localData = await JsonSerializer.DeserializeAsync<CarsData>(stream);
                 if (localData?.Data?.Count > 0)
                 {
                     _data = localData;
@@ -93,13 +94,13 @@ public class CarsService
     /// </summary>
     private async Task UploadCarsDataAsync()
     {
-        // The client is created per call and never disposed here.
-        var httpClient = new HttpClient();
+        // The client is created per call and disposed with the response when the call ends.
+        using var httpClient = new HttpClient();
         try
         {
             // Загрузка данных с удаленного сервера
             var uri = $"{_serverExchange.UriApi}cars";
-            var response = await httpClient.GetAsync(uri);
+            using var response = await httpClient.GetAsync(uri);
 
             if (!response.IsSuccessStatusCode)
             {

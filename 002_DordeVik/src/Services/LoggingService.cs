@@ -193,10 +193,10 @@ namespace DordeVik.Services
                 return;
             }
 
+            var tempArchivePath = Path.Combine(Path.GetTempPath(), $"logs_{Guid.NewGuid()}.zip");
             try
             {
                 var logsPath = GetLogsPath();
-                var tempArchivePath = Path.Combine(Path.GetTempPath(), $"logs_{Guid.NewGuid()}.zip");
             
                 // Сжимаем папку логов во временный архив
                 System.IO.Compression.ZipFile.CreateFromDirectory(logsPath, tempArchivePath);
@@ -211,13 +211,18 @@ namespace DordeVik.Services
                 response.EnsureSuccessStatusCode();
 
                 LogInformation($"Logs successfully uploaded to server: {_logServerUrl}");
-            
-                // Удаляем временный архив после успешной отправки
-                File.Delete(tempArchivePath);
             }
             catch (Exception ex)
             {
                 LogError("Failed to upload logs to server", ex);
+            }
+            finally
+            {
+                // Удаляем временный архив после отправки, удачной или нет
+                if (File.Exists(tempArchivePath))
+                {
+                    File.Delete(tempArchivePath);
+                }
             }
         }
 

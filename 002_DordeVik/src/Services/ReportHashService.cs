@@ -72,6 +72,8 @@ public class ReportHashService
         catch (Exception ex)
         {
             _logger.LogDebug($"[ReportHash] Ошибка обновления хеша: {ex.Message}");
+            // The failed entry is no longer tracked, so the next save does not retry it.
+            ans.ChangeTracker.Clear();
         }
     }
 

@@ -334,8 +334,10 @@ public class SignalRSyncService : IServerExchange, IDisposable
             _hubConnectionLock.Release();
         }
 
-        // The token source is disposed last, after everything that reads its token has stopped.
+        // The token source is disposed last, after everything that reads its token has stopped,
+        // and dropped, so a second stop finds nothing to cancel.
         _cancellationTokenSource?.Dispose();
+        _cancellationTokenSource = null;
     }
 
     /// <summary>
@@ -425,7 +427,14 @@ public class SignalRSyncService : IServerExchange, IDisposable
             catch (Exception ex)
             {
                 _logger.LogDebug("Sync error: " + ex.Message);
-                await Task.Delay(TimeSpan.FromSeconds(5), _cancellationTokenSource.Token);
+                try
+                {
+                    await Task.Delay(TimeSpan.FromSeconds(5), _cancellationTokenSource.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
             }
         }
     }
@@ -756,7 +765,7 @@ public class SignalRSyncService : IServerExchange, IDisposable
             // files with 3 reported missing gives 7 uploaded. The result can be negative if the
             // server lists photos that are not stored locally.
             int uploadedCount = totalPhotos - (missingPhotos?.Count ?? totalPhotos);
-            return (totalPhotos, uploadedCount);
+            return (uploadedCount, totalPhotos);
         }
         catch (Exception ex)
         {

@@ -77,9 +77,8 @@ public partial class AboutPage : ContentPage
         _updateCheckCancellation?.Cancel();
         _updateCheckCancellation?.Dispose();
         _updateCheckCancellation = null;
-        // ConnectionStatusChanged is subscribed only in the constructor, so after the first
-        // Disappearing the label no longer follows connection events; it is then refreshed only on
-        // Appearing and by the ten-second loop.
+        // ConnectionStatusChanged is subscribed again on Appearing, so the label follows
+        // connection events whenever the page is shown.
         _serverExchange.ConnectionStatusChanged -= ServerExchange_ConnectionStatusChanged;
     }
 
@@ -99,6 +98,8 @@ public partial class AboutPage : ContentPage
     
     private async void AboutPage_Appearing(object? sender, EventArgs e)
     {
+        _serverExchange.ConnectionStatusChanged -= ServerExchange_ConnectionStatusChanged;
+        _serverExchange.ConnectionStatusChanged += ServerExchange_ConnectionStatusChanged;
         if (_loginStorage.State.User != null)
         {
             _vm.Login = _loginStorage.State.User.FirstName + " " + _loginStorage.State.User.LastName;

@@ -152,7 +152,7 @@ public partial class CameraPage
                 // Play shutter sound
                 _cameraSound?.PlayShutterSound();
                 
-                var stream = photoResult;
+                await using var stream = photoResult;
                 await using var ms = new MemoryStream();
                 await stream.CopyToAsync(ms);
                 var photoBytes = ms.ToArray();
@@ -180,11 +180,10 @@ public partial class CameraPage
                 // First crop and compress, then rotate if needed
                 photoBytes = await PhotoHelper.CropAndCompressImageAsync(photoBytes);
                 // Rotation runs on the cropped, compressed bytes, so Rotate receives the smaller
-                // image. Any orientation value other than "1" leads to the same single Rotate
-                // call.
+                // image. Any orientation value other than "1" is turned as Rotate reads it.
                 if (orientation != "1")
                 {
-                    photoBytes = await PhotoHelper.Rotate(photoBytes);
+                    photoBytes = await PhotoHelper.Rotate(photoBytes, orientation);
                 }
                 
                 _logger.LogDebug("Saving photo...");

@@ -54,11 +54,12 @@ public partial class InspectionsPage : ContentPage
     }
 
     /// <summary>
-    /// arg2 is the report's UniqueId, passed as the context menu's CommandParameter.
+    /// arg2 is the report's UniqueId, passed as the context menu's CommandParameter. The reload and
+    /// redraw touch the bound collection and buttons, so they run on the main thread.
     /// </summary>
     private void VmOnDeleteReportTapped(object arg1, string arg2)
     {
-        Task.Run(async () =>
+        MainThread.BeginInvokeOnMainThread(async () =>
         {
             var result = await UserDialogs.Instance.ConfirmAsync("Удалить отчет?", "", "Да", "Нет");
             if (result)

@@ -67,13 +67,21 @@ public partial class PhotosPage : ContentPage
 			img.WidthRequest = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density / 2 * 0.8;
 			img.GestureRecognizers.Add(new TapGestureRecognizer
 			{
-				Command = new Command<string>(s => { 
-					Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Microsoft.Maui.ApplicationModel.OpenFileRequest
+				Command = new Command<string>(async s => { 
+					try
 					{
-						File = new Microsoft.Maui.Storage.ReadOnlyFile(s)
-					});
+						await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Microsoft.Maui.ApplicationModel.OpenFileRequest
+						{
+							File = new Microsoft.Maui.Storage.ReadOnlyFile(s)
+						});
+					}
+					catch (Exception ex)
+					{
+						await DisplayAlert("Ошибка", "Не удалось открыть фото: " + ex.Message, "OK");
+					}
 					return; }),
-				CommandParameter = path
+				// A tap opens the original photo, not its thumbnail.
+				CommandParameter = path.Replace("_ico.jpg", ".jpg")
 			});
 
 			// stage alternates so every odd photo starts a new horizontal row and every even one

@@ -26,9 +26,9 @@ namespace DordeVik.Components.DynamicDefect
 		    _field = field;
 		    _report = report;
 
-		    // Unlike the multiselect view, there is no null fallback before deserializing; an
-		    // empty list is used only when the JSON itself yields null.
-		    _defects = JsonConvert.DeserializeObject<List<Defect>>(_field.Value) ?? [];
+		    // As in the multiselect view, a null value is read as empty input, and an empty list is
+		    // used when the JSON yields null.
+		    _defects = JsonConvert.DeserializeObject<List<Defect>>(_field.Value ?? "") ?? [];
 
 		    _layoutDefects = new StackLayout();
 

@@ -19,7 +19,7 @@ public static class PhotoHelper
 
     /// <summary>
     /// Saves the photo, writes a thumbnail and adds the file name to the field's JSON list. Any
-    /// exception is swallowed, so the caller sees no failure and the field can stay unchanged.
+    /// exception reaches the caller, which tells the user.
     /// </summary>
     public static async Task SavePhoto(ReportModel report, FieldModel field, byte[] photo)
     {
@@ -81,7 +81,10 @@ public static class PhotoHelper
                 // Keeps the aspect ratio at 200 px width: a 4000x3000 photo gives ratio 1.333 and
                 // a 200x150 thumbnail.
                 var ratio = (double)bmp.Width / bmp.Height;
+                var original = bmp;
                 bmp = Bitmap.CreateScaledBitmap(bmp, 200, (int)(200d / ratio), false);
+                if (bmp != original)
+                    original.Recycle();
                 if (bmp != null)
                 {
                     await bmp.CompressAsync(Bitmap.CompressFormat.Jpeg!,
@@ -102,6 +105,7 @@ public static class PhotoHelper
         }
         catch(Exception)
         {
+            throw;
         }
     }
 
@@ -110,7 +114,11 @@ public static class PhotoHelper
         return field.GetFromJson().Count();
     }
 
-    public static async Task<byte[]?> Rotate(byte[] bytes)
+    /// <summary>
+    /// Turns the picture upright as its EXIF orientation says: 3 and 4 by half a turn, 5 and 6 by
+    /// a quarter turn clockwise, 7 and 8 anticlockwise; 2, 4, 5 and 7 are also mirrored.
+    /// </summary>
+    public static async Task<byte[]?> Rotate(byte[] bytes, string orientation)
     {
         using var bmpImage = await BitmapFactory.DecodeByteArrayAsync(bytes, 0, bytes.Length);
         if (bmpImage == null)
@@ -119,7 +127,9 @@ public static class PhotoHelper
         }
 
         var mtx = new Matrix();
-        mtx.PostRotate(90);
+        mtx.PostRotate(orientation switch { "3" or "4" => 180, "5" or "6" => 90, "7" or "8" => 270, _ => 0 });
+        if (orientation is "2" or "4" or "5" or "7")
+            mtx.PostScale(-1, 1);
         
         // Rotating Bitmap
         var correctedBitmap = Bitmap.CreateBitmap(bmpImage, 0, 0, bmpImage.Width, bmpImage.Height, mtx, true);

@@ -72,8 +72,8 @@ namespace DordeVik.Helpers.Debouncer
                     return; // Не сохраняем, если хеш не изменился
                 }
 
-                // The hash is updated before awaiting the save, so a failed save is not retried
-                // for the same text.
+                // The hash is updated before awaiting the save and cleared if the save fails, so
+                // a flush retries the same text.
                 _lastHash = currentHash; // Обновляем хеш перед сохранением
 
                 try
@@ -87,6 +87,7 @@ namespace DordeVik.Helpers.Debouncer
                     // Save errors are logged and not rethrown, so the debounce callback never
                     // faults.
                     _logger.LogDebug($"[DebouncedSaver] Ошибка сохранения: {ex.Message}");
+                    _lastHash = "";
                 }
             });
         }
@@ -120,6 +121,7 @@ namespace DordeVik.Helpers.Debouncer
                 catch (Exception ex)
                 {
                     _logger.LogError(ex, $"[DebouncedSaver] FlushPendingSaves: error saving");
+                    _lastHash = "";
                 }
             }
         }

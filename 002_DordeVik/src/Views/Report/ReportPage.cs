@@ -360,13 +360,13 @@ public class ReportPage : ContentPage
                     _logger.LogDebug("ForceUploadReports completed with result {IsUploaded}", isUploaded);
 
                     // If the upload fails, the handler stops before the PDF is prepared. The
-                    // button text stays "Скачивание..." on this path, and the progress bar was
-                    // never shown.
+                    // button gets its text back, and the progress bar was never shown.
                     if (!isUploaded)
                     {
                         await DisplayAlert("Предупреждение",
                             "Ошибка загрузки на сервер.\r\n", "Ок");
 
+                        downloadButton.Text = "Скачать отчет";
                         downloadButton.IsEnabled = true;
                         downloadLabel.IsVisible = false;
                         return;
@@ -375,7 +375,7 @@ public class ReportPage : ContentPage
                     downloadProgressBar.IsVisible = true;
                     downloadLabel.Text = "Формирование отчета...";
 
-                    var httpClient = new HttpClient();
+                    using var httpClient = new HttpClient();
                     httpClient.Timeout = TimeSpan.FromMinutes(2);
 
                     var fileDownloadService = new FileDownloadService(httpClient, _serverExchange);
@@ -601,11 +601,12 @@ public class ReportPage : ContentPage
             if (((Button)btn).Text == Names.CategoryTypeNames()[category])
             {
                 // The delay gives the layout time to measure the new buttons, so the current one
-                // can be scrolled into the center. This runs on a thread-pool thread.
+                // can be scrolled into the center. The wait runs on a thread-pool thread, the
+                // scroll on the main thread.
                 Task.Run(async () =>
                 {
                     await Task.Delay(500);
-                    await ScrollViewTopButtons.ScrollToAsync((Button)btn, ScrollToPosition.Center, false);
+                    await MainThread.InvokeOnMainThreadAsync(() => ScrollViewTopButtons.ScrollToAsync((Button)btn, ScrollToPosition.Center, false));
                 });
             }
         }

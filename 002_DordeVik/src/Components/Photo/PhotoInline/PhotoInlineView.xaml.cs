@@ -383,11 +383,11 @@ public partial class PhotoInlineView : ContentView
                     imgInBytes = await PhotoHelper.CompressImageAsync(imgInBytes);
                 }
 
-                // EXIF tag "1" is the normal orientation; any other value, including mirrored
-                // ones, goes through the same single Rotate call.
+                // EXIF tag "1" is the normal orientation; Rotate turns and mirrors the picture as
+                // any other value says.
                 if (orientation != "1")
                 {
-                    imgInBytes = await PhotoHelper.Rotate(imgInBytes);
+                    imgInBytes = await PhotoHelper.Rotate(imgInBytes, orientation);
                 }
 
                 await using (var resultStream = new MemoryStream())
@@ -400,8 +400,17 @@ public partial class PhotoInlineView : ContentView
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            _logger.LogError(ex, "Error loading photos from gallery");
+            await UserDialogs.Instance.AlertAsync("Обнаружена ошибка при загрузке фото из галереи.\r\n" + ex.Message);
+        }
+        finally
+        {
+            foreach (var image in images)
+            {
+                image.Dispose();
+            }
         }
 
         // Runs after the loop even when an exception ends it early, so photos saved before the
