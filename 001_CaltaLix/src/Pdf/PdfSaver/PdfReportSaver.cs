@@ -60,8 +60,8 @@ namespace CaltaLix.Pdf.PdfSaver
         {
             var defects = ReportInitializer.GetDefectsByField(field.FieldId);
                 
-            var col2 = new Dictionary<string, double>();
-            var row2 = new Dictionary<DefectUnit, double>();
+            var columnX = new Dictionary<string, double>();
+            var rowY = new Dictionary<DefectUnit, double>();
             // The same JSON list is read once per defect and then merged by Distinct, so if the
             // field has no defects the header is empty and the table has no option columns.
             var header = defects
@@ -78,16 +78,16 @@ namespace CaltaLix.Pdf.PdfSaver
             var step = 7;
             foreach (var defect in defects)
             {
-                var yakvWidth = pdf.DrawString(Font12, StartX, yRowStart + 5.5, defect.GetName(NameTarget.Report));
+                var nameWidth = pdf.DrawString(Font12, StartX, yRowStart + 5.5, defect.GetName(NameTarget.Report));
                 // This baseline is stored so the "X" marks land on the defect's own row.
-                row2[defect] = yRowStart + 5.5;
-                if (yakvWidth > maxWidth)
-                    maxWidth = yakvWidth;
+                rowY[defect] = yRowStart + 5.5;
+                if (nameWidth > maxWidth)
+                    maxWidth = nameWidth;
                 yRowStart += step;
             }
 
             var yEnd = yRowStart; 
-            var xStart = 6.0;
+            double xStart = StartX;
 
             pdf.DrawString(Font12, xStart, yStart + step, "Элемент"); 
             // The option columns start just right of the widest defect name, so long names push
@@ -125,7 +125,7 @@ namespace CaltaLix.Pdf.PdfSaver
 
                 // The column centre is stored so the "X" can be placed in the middle of the
                 // column.
-                col2[text] = xStart + headerWidth / 2;
+                columnX[text] = xStart + headerWidth / 2;
                 xStart += headerWidth;
             }
 
@@ -137,7 +137,7 @@ namespace CaltaLix.Pdf.PdfSaver
             foreach (var _ in defects)
             {
                 pdf.DrawLine(StartX, y, xStart + 3, y, Color.Black, 1);
-                y += 7;
+                y += step;
             }
 
             pdf.DrawLine(StartX, yStart, xStart + 3, yStart, Color.Black, 1);
@@ -149,9 +149,9 @@ namespace CaltaLix.Pdf.PdfSaver
                 {
                     // Only selected options whose name matches a header column get a mark. Any
                     // other option is left out silently.
-                    if (col2.ContainsKey(option.Name))
+                    if (columnX.ContainsKey(option.Name))
                     {
-                        pdf.DrawString(Font14B, col2[option.Name] - 1, row2[defect.DefectUnit],
+                        pdf.DrawString(Font14B, columnX[option.Name] - 1, rowY[defect.DefectUnit],
                             "X");
                     }
                 }
@@ -165,7 +165,7 @@ namespace CaltaLix.Pdf.PdfSaver
         /// list, draws the headers rotated 90 degrees, uses fixed 4-wide columns, and ends the
         /// horizontal rules at x 131.5.
         /// </summary>
-        private static void DrawDefectTable2(
+        private static void DrawOptikaDefectTable(
             IPdf pdf, 
             ReportModel reportModel,
             FieldModel field, 
@@ -176,8 +176,8 @@ namespace CaltaLix.Pdf.PdfSaver
 
             var defects = ReportInitializer.GetDefectsByField(field.FieldId);
                 
-            var col2 = new Dictionary<string, double>();
-            var row2 = new Dictionary<DefectUnit, double>();
+            var columnX = new Dictionary<string, double>();
+            var rowY = new Dictionary<DefectUnit, double>();
             var header = defects
                 .SelectMany(_ => JsonConvert.DeserializeObject<List<string>>(reportModel[FieldId.OptikaDefectsLampRu] ?? "") ?? new List<string>())
                 .Distinct()
@@ -210,12 +210,12 @@ namespace CaltaLix.Pdf.PdfSaver
                 yRowStart += 7;
                 pdf.DrawLine(StartX, yRowStart, xHead, yRowStart, Color.Black, 1);
 
-                var yakvWidth = pdf.DrawString(Font12, 7, yRowStart + 5.5, defect.GetName(NameTarget.Report));
+                var nameWidth = pdf.DrawString(Font12, 7, yRowStart + 5.5, defect.GetName(NameTarget.Report));
                 // The stored row position is the row's bottom rule. The "X" is later raised by 2
                 // so it sits inside the row.
-                row2[defect] = yRowStart + 7;
-                if (yakvWidth > maxWidth)
-                    maxWidth = yakvWidth;
+                rowY[defect] = yRowStart + 7;
+                if (nameWidth > maxWidth)
+                    maxWidth = nameWidth;
             }
 
             yRowStart += 7;
@@ -240,7 +240,7 @@ namespace CaltaLix.Pdf.PdfSaver
                 // Rotated headers need only a fixed column width, whatever the length of the text.
                 double width = 4; 
 
-                col2[text] = xStart + width / 2;
+                columnX[text] = xStart + width / 2;
                 xStart += width;
             }
 
@@ -251,9 +251,9 @@ namespace CaltaLix.Pdf.PdfSaver
             {
                 foreach (var option in defect.Values.Where(z => z.Selected))
                 {
-                    if (col2.ContainsKey(option.Name))
+                    if (columnX.ContainsKey(option.Name))
                     {
-                        pdf.DrawString(Font14B, col2[option.Name] - 1, row2[defect.DefectUnit] - 2,
+                        pdf.DrawString(Font14B, columnX[option.Name] - 1, rowY[defect.DefectUnit] - 2,
                             "X");
                     }
                 }
@@ -299,8 +299,8 @@ namespace CaltaLix.Pdf.PdfSaver
         /// </summary>
         private static void DrawComment(IPdf pdf, IField fieldModel, double y, double height)
         {
-            pdf.DrawString(Font11, 6, y, fieldModel.FieldId.GetName(NameTarget.Report));
-            pdf.DrawRectangle(6, y + 3, 190, height);
+            pdf.DrawString(Font11, StartX, y, fieldModel.FieldId.GetName(NameTarget.Report));
+            pdf.DrawRectangle(StartX, y + 3, 190, height);
             var text = fieldModel.Value;
             if (string.IsNullOrEmpty(text) && IsAllFields)
                 text = "text text text text text text text text text " +
@@ -318,7 +318,7 @@ namespace CaltaLix.Pdf.PdfSaver
                 return false;
 
             pdf.AddEmptyPage();
-            DrawHeader(pdf, 6, categoryType);
+            DrawHeader(pdf, StartX, categoryType);
             return true;
         }
         
@@ -344,27 +344,27 @@ namespace CaltaLix.Pdf.PdfSaver
                     photoSet.Add(PhotoExample);
 
 
-            foreach (var photo2 in photoSet)
+            foreach (var photo in photoSet)
             {
                 CurrentPhotoCount += 1;
-                int index;
+                int positionX;
                 switch (position)
                 {
                     case 0:
-                        index = 6;
+                        positionX = StartX;
                         break; 
                     case 1:
-                        index = 66;
+                        positionX = 66;
                         break;
                     case 2:
-                        index = 126;
+                        positionX = 126;
                         break;
                     default:
-                        index = 0;
+                        positionX = 0;
                         break;
                 }
 
-                double? maxItemHeightOne = pdf.DrawImage(photo2, index, y, 59, report.UniqueId);
+                double? maxItemHeightOne = pdf.DrawImage(photo, positionX, y, 59, report.UniqueId);
                 // A null result means nothing was drawn. The grid slot is not used up, so the next
                 // photo takes its place.
                 if (maxItemHeightOne is null)
@@ -376,10 +376,10 @@ namespace CaltaLix.Pdf.PdfSaver
                 if (maxItemHeightOne is < 0)
                 {
                     y = 40;
-                    index = 6;
+                    positionX = StartX;
                     position = 0;
                     pdf.AddEmptyPage();
-                    maxItemHeightOne = pdf.DrawImage(photo2, index, y, 59, report.UniqueId);
+                    maxItemHeightOne = pdf.DrawImage(photo, positionX, y, 59, report.UniqueId);
                 }
                 if (maxItemHeightOne > maxItemHeight)
                     maxItemHeight = maxItemHeightOne.Value;
@@ -421,21 +421,20 @@ namespace CaltaLix.Pdf.PdfSaver
                 // existing file then takes the free column.
                 if (!File.Exists(photo))
                     continue;
-                int index;
+                int positionX;
                 switch (position)
                 {
                     case 0:
-                        index = 15;
+                        positionX = 15;
                         break;
                     case 1:
-                        index = 105;
+                        positionX = 105;
                         break;
                     default:
-                        index = 0;
+                        positionX = 0;
                         break;
                 }
 
-                var positionX = index;
                 if (fieldTitle != null)
                     DrawStringFieldAutoValuePosition(pdf, positionX, y, fieldTitle, Font12);
                 else
@@ -710,8 +709,7 @@ namespace CaltaLix.Pdf.PdfSaver
 
         private async Task Page18(IPdf pdf, ReportModel report)
         {
-            // StartX + 16 equals 22, the same top margin the other pages use.
-            double yStart = StartX + 16;
+            var yStart = 22.0;
 
             if (!CreateAndFillHeaderPage(pdf, CategoryType.Suspension))
                 return;
@@ -921,7 +919,7 @@ namespace CaltaLix.Pdf.PdfSaver
             if (!CreateAndFillHeaderPage(pdf, CategoryType.Inspection))
                 return;
 
-            DrawDefectTable2(pdf, report, report.GetFieldModel(FieldId.OptikaDefects), ref yStart);
+            DrawOptikaDefectTable(pdf, report, report.GetFieldModel(FieldId.OptikaDefects), ref yStart);
             DrawComment(pdf, report.GetFieldModel(FieldId.InspectionOptikaComment), yStart, 35);
         }
 
@@ -980,7 +978,7 @@ namespace CaltaLix.Pdf.PdfSaver
             if(!CreateAndFillHeaderPage(pdf, CategoryType.Inspection))
                 return;
             
-            DrawStringField(pdf, 6, yStart, 70, report.GetFieldModel(FieldId.BodyThickness), Font12);
+            DrawStringField(pdf, StartX, yStart, 70, report.GetFieldModel(FieldId.BodyThickness), Font12);
             yStart += 7;
             DrawDefectTable(pdf, report, report.GetFieldModel(FieldId.BodyDefects), ref yStart);
             DrawComment(pdf, report.GetFieldModel(FieldId.CommentAllElements), yStart, 43);
@@ -1035,7 +1033,7 @@ namespace CaltaLix.Pdf.PdfSaver
             
             pdf.DrawString(Font, 179, 40, expertName, true);
 
-            pdf.DrawString(Font14B, 6, 45, $"{report[FieldId.Brand]} {report[FieldId.Model]}, {report[FieldId.Year]}");
+            pdf.DrawString(Font14B, StartX, 45, $"{report[FieldId.Brand]} {report[FieldId.Model]}, {report[FieldId.Year]}");
 
             //ExpertLogoPhoto - ЛОГОТИП
             var logo = report.Fields.First(z => z.FieldId == FieldId.ExpertLogoPhoto)
@@ -1054,7 +1052,7 @@ namespace CaltaLix.Pdf.PdfSaver
             if (string.IsNullOrEmpty(photoPath) && IsAllFields)
                 photoPath = PhotoExample;
             if (!string.IsNullOrEmpty(photoPath))
-                pdf.DrawImage(photoPath, 6, 50, 80, report.UniqueId );
+                pdf.DrawImage(photoPath, StartX, 50, 80, report.UniqueId );
 
             // The common fields start at y 54 in a column to the right of the main photo, with
             // labels at x 100 and values at x 140.
