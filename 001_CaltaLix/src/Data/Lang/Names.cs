@@ -622,12 +622,12 @@ public static class Names
     public static void CheckNames<T, TD>(Dictionary<T, TD> dictionary) where T : Enum
     {
         var builder = new StringBuilder();
-        var field = typeof(T).Name;
+        var typeName = typeof(T).Name;
         foreach (var item in Enum.GetValues(typeof(T)))
         {
             if (!dictionary.ContainsKey((T)item))
             {
-                builder.Append($"{{{field}.{item}, new List<string>() {{\"\", \"\"}}}},\r\n");
+                builder.Append($"{{{typeName}.{item}, new List<string>() {{\"\", \"\"}}}},\r\n");
             }
         }
 

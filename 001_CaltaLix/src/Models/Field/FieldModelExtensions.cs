@@ -273,8 +273,8 @@ namespace CaltaLix.Models.Field
                     if (choiceCh != null)
                     {
                         result = choiceCh
-                            .Where(dataList => dataList.Selected)
-                            .Aggregate("", (current, dataList) => current + dataList.Name + ", ");
+                            .Where(item => item.Selected)
+                            .Aggregate("", (current, item) => current + item.Name + ", ");
                         if (result.Length > 2)
                             result = result.Substring(0, result.Length - 2);
                     }
@@ -292,7 +292,7 @@ namespace CaltaLix.Models.Field
                             // CRLF line breaks are written into the text itself, so whatever shows
                             // this text receives them unchanged.
                             result += Names.GetName(defect.DefectUnit, NameTarget.UiMobile) + ":\r\n";
-                            string res = defect.Values.Where(z => z.Selected).Aggregate("", (current, dataList) => current + dataList.Name + ", ");
+                            string res = defect.Values.Where(z => z.Selected).Aggregate("", (current, item) => current + item.Name + ", ");
                             result += "  - " + res;
                             if (res.Length > 2)
                                 result = result.Substring(0, result.Length - 2);

@@ -14,15 +14,15 @@ namespace CaltaLix.Pdf.DkpSaver
         public MemoryStream CreateDkp(string templatePath, ReportModel report, IPdf pdf)
         {
             // here we create a copy of temp  pdf that we will modify 
-            string last = templatePath.Substring(0, templatePath.LastIndexOf("\\temp\\") + 1);
+            string folder = templatePath.Substring(0, templatePath.LastIndexOf("\\temp\\") + 1);
             // The copy goes beside the "\temp\" folder under a GUID name, so the template is never
             // modified; without "\temp\" in the path, the copy lands in the working directory.
-            string path2 = last + Guid.NewGuid().ToString();
-            File.Copy(templatePath, path2);
+            string copyPath = folder + Guid.NewGuid().ToString();
+            File.Copy(templatePath, copyPath);
 
             try
             {
-                pdf.OpenDocument(path2);
+                pdf.OpenDocument(copyPath);
 
                 // The document must be open on the copy before anything is drawn.
                 FillData(report, pdf);
@@ -37,7 +37,7 @@ namespace CaltaLix.Pdf.DkpSaver
             finally
             {
                 // delete copy file
-                File.Delete(path2);
+                File.Delete(copyPath);
             }
         }
 

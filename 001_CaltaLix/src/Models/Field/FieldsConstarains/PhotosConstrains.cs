@@ -22,8 +22,7 @@ namespace CaltaLix.Models.Field.FieldsConstarains
 
             // A PhotoInline field missing from this table throws SwitchExpressionException. Any
             // new photo field must be added here as well as to InputType.
-            int photoCount =
-               fieldId switch
+            return fieldId switch
                {
                    // Общие
                    FieldId.PhotoCommon => 4,
@@ -75,8 +74,6 @@ namespace CaltaLix.Models.Field.FieldsConstarains
                    FieldId.TrunkBoltPhoto => 2,
                    _ => throw new SwitchExpressionException(fieldId)
                };
-
-            return photoCount;
         }
 
         /// <summary>
