@@ -39,7 +39,7 @@ public enum FieldInputType
     SelectNormNotNorm,
     SelectLightNotLight,
     /// <summary>
-    /// Select2LightNotLight is 27, so 28 is skipped.
+    /// SelectLightNotLight is 27, so 28 is skipped.
     /// </summary>
     SelectRemoveMarks = 29,
     MultiselectCondition,
