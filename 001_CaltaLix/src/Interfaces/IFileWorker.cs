@@ -30,8 +30,7 @@ public interface IFileWorker
     string GetMyPicturesPath();
     string GetDocsPath();
     /// <summary>
-    /// Returns a string, presumably the saved location, and takes a content type for the target
-    /// store.
+    /// Returns the path of the saved file, and takes a content type for the target store.
     /// </summary>
     Task<string> SaveToDownloads(string filename, string contentType, MemoryStream stream);
     /// <summary>

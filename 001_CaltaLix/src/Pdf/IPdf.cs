@@ -3,7 +3,8 @@ using System.Drawing;
 namespace CaltaLix.Pdf;
 
 /// <summary>
-/// Drawing calls take page coordinates and return a double that is probably the next position.
+/// Drawing calls take page coordinates. DrawString returns the width of the drawn text, and
+/// DrawImage the height of the drawn image.
 /// </summary>
 public interface IPdf
 {
