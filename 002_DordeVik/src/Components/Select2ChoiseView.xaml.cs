@@ -31,12 +31,12 @@ public partial class Select2ChoiseView : ContentView
         // only after InitializeComponent.
         InitializeComponent();
 
-        // An empty or whitespace value is replaced by serialized Nothing, so the field is written
+        // An empty or whitespace value is replaced by serialized None, so the field is written
         // back even if never tapped.
         if (string.IsNullOrWhiteSpace(field.Value))
             field.Value = JsonConvert.SerializeObject(SelectYesNo.None);
         
-        // Unparseable stored text falls back to Nothing without rewriting field.Value.
+        // Unparseable stored text falls back to None without rewriting field.Value.
         try
         {
             Data = JsonConvert.DeserializeObject<SelectYesNo>(field.Value);
@@ -74,7 +74,7 @@ public partial class Select2ChoiseView : ContentView
 
     private async void ClickGestureRecognizer1_OnClicked(object sender, EventArgs e)
     {
-        // Toggles: tapping Yes when already Yes clears to Nothing.
+        // Toggles: tapping Yes when already Yes clears to None.
         Data = Data == SelectYesNo.Yes ? SelectYesNo.None : SelectYesNo.Yes;
         
         _field.Value = JsonConvert.SerializeObject(_data);

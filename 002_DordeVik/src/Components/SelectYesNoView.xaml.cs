@@ -38,7 +38,7 @@ public partial class SelectYesNoView : ContentView
         Label.Text = Names.GetName(field.FieldId);
 
 
-        var tapGestureNone = new TapGestureRecognizer
+        var tapGestureYes = new TapGestureRecognizer
         {
             Command = new Command(async void () =>
             {
@@ -52,9 +52,9 @@ public partial class SelectYesNoView : ContentView
             }
             )
         };
-        ImageYes.GestureRecognizers.Add(tapGestureNone);
+        ImageYes.GestureRecognizers.Add(tapGestureYes);
         
-        var tapGestureN = new TapGestureRecognizer
+        var tapGestureNo = new TapGestureRecognizer
         {
             Command = new Command(async void () =>
                 {
@@ -65,7 +65,7 @@ public partial class SelectYesNoView : ContentView
                 }
             )
         };
-        ImageNo.GestureRecognizers.Add(tapGestureN);
+        ImageNo.GestureRecognizers.Add(tapGestureNo);
     }
 
 

@@ -24,89 +24,82 @@ public static class PhotoHelper
     public static async Task SavePhoto(ReportModel report, FieldModel field, byte[] photo)
     {
         var reportsFactory = App.GetService<IReportsFactory>();
-        try
+        var pro = new Profiler(false);
+        var fileWorker = App.GetService<IFileWorker>();
+
+        var fieldData = field.GetFromJson().ToList();
+
+        // Random suffix in hex, for example "_1A2B3C", so two photos saved within the same
+        // second get different names.
+        var currentHash = $"_{Random.Next():X2}";
+        // Dashes and colons from the sortable time format become underscores, for example
+        // "2024-05-01T10:20:30" turns into "2024_05_01T10_20_30".
+        var photoFilename = $"{field.FieldId}_{DateTime.Now:s}{currentHash}.jpg".Replace("-", "_").Replace(":", "_");
+        var dir = Path.Combine(fileWorker.GetReportPhotosFolder(report.UniqueId),
+                               $"{field.FieldId}/");
+        fileWorker.DirectoryCreate(dir);
+
+        var noMedia = Path.Combine(dir, ".nomedia");
+        // The empty .nomedia file asks the Android media scanner to skip this folder.
+        if (!fileWorker.FileExists(noMedia))
         {
-            var pro = new Profiler(false);
-            var fileWorker = App.GetService<IFileWorker>();
+            await fileWorker.SaveTextAsync(noMedia, "");
+        }
 
-            var fieldData = field.GetFromJson().ToList();
+        var dest = Path.Combine(dir, photoFilename);
 
-            // Random suffix in hex, for example "_1A2B3C", so two photos saved within the same
-            // second get different names.
-            var currentHash = $"_{Random.Next():X2}";
-            // Dashes and colons from the sortable time format become underscores, for example
-            // "2024-05-01T10:20:30" turns into "2024_05_01T10_20_30".
-            var photoFilename = $"{field.FieldId}_{DateTime.Now:s}{currentHash}.jpg".Replace("-", "_").Replace(":", "_");
-            var dir = Path.Combine(fileWorker.GetReportPhotosFolder(report.UniqueId),
-                                   $"{field.FieldId}/");
-            fileWorker.DirectoryCreate(dir);
+        pro.FromLastTimeMs("---------------------- prepare");
 
-            var noMedia = Path.Combine(dir, ".nomedia");
-            // The empty .nomedia file asks the Android media scanner to skip this folder.
-            if (!fileWorker.FileExists(noMedia))
+        // When the name is taken, suffixes are drawn until one is free both on disk and in
+        // Hash.
+        if (fileWorker.FileExists(dest) || Hash.Contains(currentHash))
+        {
+            var destWithoutExtension = dest.Replace(".jpg", "");
+            do
             {
-                await fileWorker.SaveTextAsync(noMedia, "");
+                currentHash = $"_{Random.Next():X2}";
             }
+            while (fileWorker.FileExists($"{destWithoutExtension}{currentHash}.jpg") ||
+                   Hash.Contains(currentHash));
 
-            var dest = Path.Combine(dir, photoFilename);
+            dest = destWithoutExtension + currentHash + ".jpg";
+        }
+        
+        pro.FromLastTimeMs("---------------------- hash");
 
-            pro.FromLastTimeMs("---------------------- prepare");
+        await fileWorker.WriteAllBytes(dest, photo);
+        
+        fieldData.Add(Path.GetFileName(dest));
 
-            // When the name is taken, suffixes are drawn until one is free both on disk and in
-            // Hash.
-            if (fileWorker.FileExists(dest) || Hash.Contains(currentHash))
-            {
-                var tDest = dest.Replace(".jpg", "");
-                do
-                {
-                    currentHash = $"_{Random.Next():X2}";
-                }
-                while (fileWorker.FileExists($"{tDest}{currentHash}.jpg") ||
-                       Hash.Contains(currentHash));
-
-                dest = tDest + currentHash + ".jpg";
-            }
-            
-            pro.FromLastTimeMs("---------------------- hash");
-
-            await fileWorker.WriteAllBytes(dest, photo);
-            
-            fieldData.Add(Path.GetFileName(dest));
-
-            var bmp = await BitmapFactory.DecodeFileAsync(dest);
-            var ico = dest.Replace(".jpg", "_ico.jpg");
-            await using var fs = File.Create(ico);
+        var bmp = await BitmapFactory.DecodeFileAsync(dest);
+        var iconPath = dest.Replace(".jpg", "_ico.jpg");
+        await using var fs = File.Create(iconPath);
+        if (bmp != null)
+        {
+            // Keeps the aspect ratio at 200 px width: a 4000x3000 photo gives ratio 1.333 and
+            // a 200x150 thumbnail.
+            var ratio = (double)bmp.Width / bmp.Height;
+            var original = bmp;
+            bmp = Bitmap.CreateScaledBitmap(bmp, 200, (int)(200d / ratio), false);
+            if (bmp != original)
+                original.Recycle();
             if (bmp != null)
             {
-                // Keeps the aspect ratio at 200 px width: a 4000x3000 photo gives ratio 1.333 and
-                // a 200x150 thumbnail.
-                var ratio = (double)bmp.Width / bmp.Height;
-                var original = bmp;
-                bmp = Bitmap.CreateScaledBitmap(bmp, 200, (int)(200d / ratio), false);
-                if (bmp != original)
-                    original.Recycle();
-                if (bmp != null)
-                {
-                    await bmp.CompressAsync(Bitmap.CompressFormat.Jpeg!,
-                                            10,
-                                            fs);
+                await bmp.CompressAsync(Bitmap.CompressFormat.Jpeg!,
+                                        10,
+                                        fs);
 
-                    bmp.Recycle();
-                }
+                bmp.Recycle();
             }
-
-            // The thumbnail file is created before decoding, so it stays empty when decoding
-            // fails.
-            await fs.DisposeAsync();
-
-            field.SetByJson(fieldData);
-            await reportsFactory.SaveReportFieldAsync(report, field);
-            pro.FromLastTimeMs("---------------------- SaveReportFieldAsync");
         }
-        catch(Exception)
-        {
-            throw;
-        }
+
+        // The thumbnail file is created before decoding, so it stays empty when decoding
+        // fails.
+        await fs.DisposeAsync();
+
+        field.SetByJson(fieldData);
+        await reportsFactory.SaveReportFieldAsync(report, field);
+        pro.FromLastTimeMs("---------------------- SaveReportFieldAsync");
     }
 
     public static int GetPhotoCount(FieldModel field)

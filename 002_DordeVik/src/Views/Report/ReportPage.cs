@@ -301,7 +301,7 @@ public class ReportPage : ContentPage
 
         Button downloadButton;
 
-        // Only the PhotoReport category gets the upload and download controls. Every other
+        // Only the FinishShort category gets the upload and download controls. Every other
         // category gets buttons to continue and to finish.
         if (category == CategoryType.FinishShort)
         {
@@ -388,7 +388,7 @@ public class ReportPage : ContentPage
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
-                            downloadProgressBar.Progress = (double)percent / 100;
+                            downloadProgressBar.Progress = percent / 100;
                             downloadLabel.Text = $"Формирование отчета: {percent}%";
                         });
                     });
@@ -430,7 +430,7 @@ public class ReportPage : ContentPage
                         fileName,
                         progress);
                     _logger.LogDebug("Download file {FileName}", filePath);
-                    // The report is marked Completed and saved only after the file has downloaded.
+                    // The report is marked Complite and saved only after the file has downloaded.
                     // A failure earlier in the handler leaves the state as it was.
                     _report.State = ReportState.Complite;
                     await _reportsFactory.SaveReportAsync(_report);
@@ -515,9 +515,9 @@ public class ReportPage : ContentPage
             };
             downloadButton.Clicked += async (s, args) =>
             {
-                // Completing switches the report to the Complete type before going to the
-                // PhotoReport page. In GenButtons, only Partly reports have their category buttons
-                // cut off after VinCheck.
+                // Completing switches the report to the Full type before going to the
+                // FinishShort page. In GenButtons, only Tiny reports have their category buttons
+                // cut off after History.
                 _report.ReportType = ReportType.Full;
                 
                 await Navigation.PushAsync(new ReportPage(_report, CategoryType.FinishShort));
@@ -564,7 +564,7 @@ public class ReportPage : ContentPage
                 await ScrollViewTopButtons.ScrollToAsync(btn, ScrollToPosition.Center, true);
             };
             result.Add(button);
-            // Partly reports show category buttons only up to and including VinCheck.
+            // Tiny reports show category buttons only up to and including History.
             if (_report.ReportType == ReportType.Tiny && cat == CategoryType.History)
             {
                 return result;
@@ -575,7 +575,7 @@ public class ReportPage : ContentPage
     }
 
     /// <summary>
-    /// The PhotoReport page has no top bar. For any other category the horizontal stack is created
+    /// The FinishShort page has no top bar. For any other category the horizontal stack is created
     /// once and refilled on each call.
     /// </summary>
     public void GetTopScroll(CategoryType category)

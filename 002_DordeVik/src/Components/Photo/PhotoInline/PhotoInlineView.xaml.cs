@@ -39,8 +39,8 @@ public partial class PhotoInlineView : ContentView
         _isScreenshot = PhotosConstrains.IsScreenshot(_field.FieldId);
         ButtonTakePhoto.IsVisible = !_isScreenshot;
 
-        // This view subscribes to the report's change event and never unsubscribes in the shown
-        // code, so the report keeps a reference to it.
+        // This view subscribes to the report's change event and never unsubscribes, so the report
+        // keeps a reference to it.
         _report.ReportChanged += OnReportChanged;
     }
 
@@ -176,7 +176,7 @@ public partial class PhotoInlineView : ContentView
         
         var images = _field.GetFromJson();
         
-        int frType = 0;
+        int rowPosition = 0;
         
         UpdateCaption();
 
@@ -267,16 +267,15 @@ public partial class PhotoInlineView : ContentView
             grid.Add(image);
             grid.Add(deleteButton);
 
-            // frType counts the position within a row of four; position 0 starts a new horizontal
-            // row and the next three are added to that same row.
-            if (frType == 0)
+            // rowPosition counts the position within a row of four; position 0 starts a new
+            // horizontal row and the next three are added to that same row.
+            if (rowPosition == 0)
             {
-                var stackLayout2 = new StackLayout()
+                stackLayout = new StackLayout()
                 {
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.CenterAndExpand
                 };
-                stackLayout = stackLayout2;
 
                 StackLayoutPhoto.Children.Add(stackLayout);
                 grid.HorizontalOptions = LayoutOptions.StartAndExpand;
@@ -288,11 +287,11 @@ public partial class PhotoInlineView : ContentView
                 stackLayout.Children.Add(grid);
             }
 
-            frType++;
+            rowPosition++;
 
-            if (frType == 4)
+            if (rowPosition == 4)
             {
-                frType = 0;
+                rowPosition = 0;
             }
         }
     }
@@ -390,14 +389,8 @@ public partial class PhotoInlineView : ContentView
                     imgInBytes = await PhotoHelper.Rotate(imgInBytes, orientation);
                 }
 
-                await using (var resultStream = new MemoryStream())
-                {
-                    resultStream.Seek(0, SeekOrigin.Begin);
-                    await resultStream.ReadAsync(imgInBytes);
-
-                    await PhotoHelper.SavePhoto(_report, _field, imgInBytes);
-                    bmpForCropping.Recycle();
-                }
+                await PhotoHelper.SavePhoto(_report, _field, imgInBytes);
+                bmpForCropping.Recycle();
             }
         }
         catch (Exception ex)
