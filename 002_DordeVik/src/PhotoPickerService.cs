@@ -16,7 +16,7 @@ namespace DordeVik
             intent.SetType("image/*");
             intent.PutExtra(Intent.ExtraAllowMultiple, true);
             intent.SetAction(Intent.ActionGetContent);
-            ((Activity)MainActivity.Instance).StartActivityForResult(Intent.CreateChooser(intent, "Выбрать фото"), MainActivity.PickImageId);
+            MainActivity.Instance.StartActivityForResult(Intent.CreateChooser(intent, "Выбрать фото"), MainActivity.PickImageId);
             MainActivity.Instance.PickImageTaskCompletionSource = new TaskCompletionSource<List<Stream>>();
             return MainActivity.Instance.PickImageTaskCompletionSource.Task;
         }

@@ -42,15 +42,9 @@ namespace DordeVik.Services
                     Path.Combine(logsPath, "log-.log"),
                     LogEventLevel.Verbose,
                     "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj} {Properties}{NewLine}{Exception}",
-                    null,
-                    1024 * 1024 * 1024,  // ✅ размер file Log (1 ГБ)
-                    null,
-                    false,
-                    false,
-                    null,                                   
-                    RollingInterval.Day,
-                    false,
-                    14
+                    fileSizeLimitBytes: 1024 * 1024 * 1024,  // ✅ размер file Log (1 ГБ)
+                    rollingInterval: RollingInterval.Day,
+                    retainedFileCountLimit: 14
                     ) // ✅ храним 14 файлов файлов 
                 .WriteTo.Debug()
                 .CreateLogger();

@@ -145,7 +145,7 @@ public partial class CameraPage
             // The token cancels the capture after 10 seconds; the resulting
             // OperationCanceledException is handled in its own catch with a timeout message.
             var photoResult = await CameraView.CaptureImage(cts.Token);
-            _logger.LogDebug("Image captured: {Unknown}", photoResult != null);
+            _logger.LogDebug("Image captured: {Captured}", photoResult != null);
             
             if (photoResult != null)
             {
@@ -189,8 +189,6 @@ public partial class CameraPage
                 _logger.LogDebug("Saving photo...");
                 await PhotoHelper.SavePhoto(_report, _field, photoBytes);
                 _logger.LogDebug("Photo saved");
-
-                await stream.DisposeAsync();
                 
                 UpdatePhotoCountLabel();
                 

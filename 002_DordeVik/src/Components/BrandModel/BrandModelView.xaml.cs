@@ -19,7 +19,7 @@ public partial class BrandModelView : ContentView
     
     public ICommand BrandClear { get => this._brandClear; }
     public ICommand ModelClear { get => this._modelClear; }
-    public ICommand LoadMoreCommand { get => (ICommand)(object)null; }
+    public ICommand LoadMoreCommand { get => null; }
     public string Brand { get; private set; } = "";
     public string Model { get; private set; } = "";
     
@@ -45,20 +45,20 @@ public partial class BrandModelView : ContentView
         // Создаем debouncer'ы с задержкой 150ms
         this._brandDebouncer = new Debouncer(TimeSpan.FromMilliseconds(150));
         this._modelDebouncer = new Debouncer(TimeSpan.FromMilliseconds(150));
-        this._brandClear = new Command((Action)(() =>
+        this._brandClear = new Command(() =>
         {
             // The model is cleared before the brand; neither assignment raises the programmatic
             // flag, so both TextChanged handlers run and the brand field schedules a debounced
             // refresh.
             this.EntryModel.Text = "";
             this.EntryBrand.Text = "";
-        }));
-        this._modelClear = new Command((Action)(() =>
+        });
+        this._modelClear = new Command(() =>
         {
             this._isProgrammaticChange = true;
             this.EntryModel.Text = "";
             this._isProgrammaticChange = false;
-        }));
+        });
         // Double-checked lock: the brand list is built once per process and shared by every
         // instance, so later changes to GetCarsModels do not reach it.
         if (_allBrands == null)
@@ -73,7 +73,7 @@ public partial class BrandModelView : ContentView
         }
         
         // Устанавливаем BindingContext ДО установки значений в Entry
-        this.BindingContext = (object)this;
+        this.BindingContext = this;
         
         // With a preset brand the list stays empty until a field gains focus and its focus handler
         // fills it.
@@ -108,7 +108,7 @@ public partial class BrandModelView : ContentView
             if (obj != null)
                 this.OnItemTapped(obj as string);
         }
-        ((SelectableItemsView)(CollectionView)sender).SelectedItem = (object)null;
+        ((CollectionView)sender).SelectedItem = null;
     }
     
     private void OnItemTapped(string item)
@@ -144,7 +144,7 @@ public partial class BrandModelView : ContentView
             this.Model = item;
             this.Brand = this.EntryBrand.Text;
             // Selected defaults to an empty delegate, so it can be raised without a null check.
-            this.Selected((object)this, (this.Brand, this.Model));
+            this.Selected(this, (this.Brand, this.Model));
         }
     }
 
@@ -248,7 +248,7 @@ public partial class BrandModelView : ContentView
             
             if (string.IsNullOrEmpty(searchText))
             {
-                this.UpdateListData((IEnumerable<string>)this._cars.GetCarsModels[this.EntryBrand.Text]);
+                this.UpdateListData(this._cars.GetCarsModels[this.EntryBrand.Text]);
             }
             else
             {

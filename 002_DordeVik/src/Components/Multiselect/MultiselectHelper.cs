@@ -12,9 +12,8 @@ public class MultiselectHelper
         if (!selectedValues.Any())
             return "Выбери...";
 
-        string str = "";
         // Every name is followed by ", ", including the last, e.g. "A, B, ".
-        return selectedValues.Aggregate(str, (current, str) => current + (str + ", "));
+        return selectedValues.Aggregate("", (current, name) => current + (name + ", "));
     }
 
     /// <summary>
