@@ -77,7 +77,7 @@ public class CarsService
         _data.Data = Cars.Data;
 
         // Затем фоновая загрузка с сервера
-        _ = Task.Run(async () => { await UploadCarsDataAsync(); });
+        _ = Task.Run(async () => { await DownloadCarsDataAsync(); });
     }
 
     /// <summary>
@@ -92,7 +92,7 @@ public class CarsService
     /// <summary>
     ///     Загружает данные с сервера, если они есть, полностью заменяет текущие данные и сохраняет в локальный файл
     /// </summary>
-    private async Task UploadCarsDataAsync()
+    private async Task DownloadCarsDataAsync()
     {
         // The client is created per call and disposed with the response when the call ends.
         using var httpClient = new HttpClient();

@@ -242,7 +242,7 @@ public class ReportsFactory : IReportsFactory
         if (_fileWorker.DirectoryExists(path))
             _fileWorker.DirectoryDelete(path);
 
-        // The report row is kept and only marked Remove; this method does not take the save
+        // The report row is kept and only marked Removed; this method does not take the save
         // semaphore.
         await using (var db = new ApplicationContext())
         {
@@ -258,10 +258,10 @@ public class ReportsFactory : IReportsFactory
     /// <summary>
     /// Обновляет хеш отчета в базе данных
     /// </summary>
-    private void UpdateReportHash(ReportModel _reportModel)
+    private void UpdateReportHash(ReportModel reportModel)
     {
         // Fire-and-forget: errors are caught and logged inside the async method.
-        _ = UpdateReportHashAsync(_reportModel);
+        _ = UpdateReportHashAsync(reportModel);
     }
 
     /// <summary>

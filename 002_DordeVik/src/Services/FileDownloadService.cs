@@ -18,12 +18,12 @@ public class FileDownloadService
 {
     private readonly ILogger<FileDownloadService> _logger;
     private HttpClient _httpClient;
-    private readonly IServerExchange _iServerExchange;
+    private readonly IServerExchange _serverExchange;
 
     public FileDownloadService(HttpClient httpClient, IServerExchange serverExchange)
     {
         _httpClient = httpClient;
-        _iServerExchange = serverExchange;
+        _serverExchange = serverExchange;
         _logger = App.GetService<LoggingService>().CreateLogger<FileDownloadService>();
     }
 
@@ -103,8 +103,8 @@ public class FileDownloadService
         using var _ = _logger.BeginScope("PrepareReport");
         try
         {
-            var urlPrepare = _iServerExchange.UriApi + "report/prepare/" + uid;
-            var urlProgress = _iServerExchange.UriApi + "report/progress/" + uid;
+            var urlPrepare = _serverExchange.UriApi + "report/prepare/" + uid;
+            var urlProgress = _serverExchange.UriApi + "report/progress/" + uid;
             
             _logger.LogDebug($"Prepare report: {urlPrepare}");
             // The server expects a POST. An empty object is sent as the JSON body.
@@ -135,7 +135,7 @@ public class FileDownloadService
                     _logger.LogDebug("Progess answer: {json}", jsonProgress);
                     // The server's raw value is passed on as is. Completion is detected by the
                     // value 100.
-                    progress?.Report((double)progressResponse.Progress);
+                    progress?.Report(progressResponse.Progress);
                     if (progressResponse.Progress == 100)   
                     {
                         _logger.LogDebug("Prepare report finished");

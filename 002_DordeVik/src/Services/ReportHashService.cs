@@ -15,12 +15,12 @@ namespace DordeVik.Services;
 /// </summary>
 public class ReportHashService
 {
-    private ApplicationContext ans;
+    private ApplicationContext _context;
     private readonly Microsoft.Extensions.Logging.ILogger _logger;
 
     public ReportHashService(ApplicationContext context)
     {
-        ans = context;
+        _context = context;
         _logger = App.GetService<LoggingService>().CreateLogger<ReportHashService>();
     }
 
@@ -36,7 +36,7 @@ public class ReportHashService
 
         try
         {
-            var existing = await ans.HashCache.FirstOrDefaultAsync(h => h.Key == key);
+            var existing = await _context.HashCache.FirstOrDefaultAsync(h => h.Key == key);
 
             if (existing != null)
             {
@@ -54,7 +54,7 @@ public class ReportHashService
             }
             else
             {
-                ans.HashCache.Add(new HashCacheModel
+                _context.HashCache.Add(new HashCacheModel
                 {
                     Key = key,
                     Hash = hash,
@@ -67,13 +67,13 @@ public class ReportHashService
 
             // Any failure here is only logged at debug level; the caller cannot tell whether the
             // save happened.
-            await ans.SaveChangesAsync();
+            await _context.SaveChangesAsync();
         }
         catch (Exception ex)
         {
             _logger.LogDebug($"[ReportHash] Ошибка обновления хеша: {ex.Message}");
             // The failed entry is no longer tracked, so the next save does not retry it.
-            ans.ChangeTracker.Clear();
+            _context.ChangeTracker.Clear();
         }
     }
 
@@ -85,7 +85,7 @@ public class ReportHashService
         try
         {
             var key = $"report_{uniqueId}";
-            var entry = await ans.HashCache.FirstOrDefaultAsync(h => h.Key == key);
+            var entry = await _context.HashCache.FirstOrDefaultAsync(h => h.Key == key);
             // A missing row and a database error both come back as null.
             return entry?.Hash;
         }
@@ -119,7 +119,7 @@ public class ReportHashService
         {
             // ToDictionaryAsync throws if two rows share the same Data, and then the empty
             // dictionary below is returned instead.
-            var hashes = await ans.HashCache
+            var hashes = await _context.HashCache
                 .Where(h => h.Key.StartsWith("report_"))
                 .ToDictionaryAsync(h => h.Data, h => h.Hash);
 
@@ -140,12 +140,12 @@ public class ReportHashService
         try
         {
             var key = $"report_{uniqueId}";
-            var entry = await ans.HashCache.FirstOrDefaultAsync(h => h.Key == key);
+            var entry = await _context.HashCache.FirstOrDefaultAsync(h => h.Key == key);
 
             if (entry != null)
             {
-                ans.HashCache.Remove(entry);
-                await ans.SaveChangesAsync();
+                _context.HashCache.Remove(entry);
+                await _context.SaveChangesAsync();
                 _logger.LogDebug($"[ReportHash] Удален хеш отчета {uniqueId}");
             }
         }

@@ -57,7 +57,7 @@ public partial class InspectionsPage : ContentPage
     /// arg2 is the report's UniqueId, passed as the context menu's CommandParameter. The reload and
     /// redraw touch the bound collection and buttons, so they run on the main thread.
     /// </summary>
-    private void VmOnDeleteReportTapped(object arg1, string arg2)
+    private void VmOnDeleteReportTapped(object sender, string uniqueId)
     {
         MainThread.BeginInvokeOnMainThread(async () =>
         {
@@ -69,7 +69,7 @@ public partial class InspectionsPage : ContentPage
                 UserDialogs.Instance.ShowLoading("Удаляю отчет..", false);
                 try
                 {
-                    await _reportsFactory.DeleteReport(arg2);
+                    await _reportsFactory.DeleteReport(uniqueId);
                     await _reportsFactory.UpdateReportViews();
                     RedrawReports();
                 }

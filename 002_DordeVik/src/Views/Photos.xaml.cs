@@ -51,11 +51,11 @@ public partial class PhotosPage : ContentPage
 
 		// Thumbnails are shown, not originals: "a.jpg" becomes "a_ico.jpg" under the report photo
 		// folder and a subfolder named after the field id.
-		var toDrown = _field.GetFromJson()
+		var thumbnailPaths = _field.GetFromJson()
 			.Select(z => z.Replace(".jpg", "_ico.jpg"))
 			.Select(z => Path.Combine(fileWorker.GetReportPhotosFolder(_report.UniqueId), $"{_field.FieldId}/", z)).ToArray();
 
-		foreach (var path in toDrown)
+		foreach (var path in thumbnailPaths)
 		{
 			Image img = new Image
 			{
@@ -111,6 +111,6 @@ public partial class PhotosPage : ContentPage
 
 		}
 
-		_vm.Title = $"Фото ({toDrown.Count()} шт.)";
+		_vm.Title = $"Фото ({thumbnailPaths.Count()} шт.)";
     }
 }

@@ -96,9 +96,9 @@ namespace DordeVik.Components.DynamicDefect
 		    _picker.Items.Clear();
 		    // Picker items are display names sorted alphabetically; a choice is mapped back to a
 		    // unit by name, so two units sharing a name could not be told apart.
-		    foreach (var du in defectUnits.Select(z => Names.GetName(z)).OrderBy(z => z))
+		    foreach (var name in defectUnits.Select(z => Names.GetName(z)).OrderBy(z => z))
 		    {
-			    _picker.Items.Add(du);
+			    _picker.Items.Add(name);
 		    }
 	    }
 

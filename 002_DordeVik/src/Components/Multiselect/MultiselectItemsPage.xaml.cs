@@ -31,7 +31,7 @@ public partial class MultiselectItemsPage : ContentPage
             foreach (var newItem in args.NewItems)
             {
                 if (newItem is StringWithBool val)
-                    val.SelectChanged += D_SelectChanged;
+                    val.SelectChanged += ItemOnSelectChanged;
             }
 
         };
@@ -47,7 +47,7 @@ public partial class MultiselectItemsPage : ContentPage
         };
     }
 
-    private void D_SelectChanged(object sender, EventArgs e)
+    private void ItemOnSelectChanged(object sender, EventArgs e)
     {
     }
 
